@@ -67,7 +67,7 @@ namespace FileInspection
                     string encodingType = "";
                     string fileText = "";
 
-                    using (r = new StreamReader(FOLDERPATH + "/" + filename, Encoding.Default))
+                    using (r = new StreamReader(FOLDERPATH + "/" + filename, Encoding.GetEncoding(1252)))
                     {
                         fileText = r.ReadToEnd();
                         _Detected = r.CurrentEncoding;
@@ -197,12 +197,12 @@ namespace FileInspection
                                System.IO.FileInfo[] Files = DirInfo.GetFiles(filePattern);
 
                                 if (Files.Length == 0)
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 else
                                 {
-                                    System.IO.File.Delete(VERIFIEDFOLDERPATH + "\\" + Files[0].Name);
+                                    System.IO.File.Delete(VERIFIEDFOLDERPATH + "/" + Files[0].Name);
 
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 }
                                 streamWriter = new System.IO.StreamWriter(fs);
                                 DataRow[] dataRows = dtCSV.Select(" voucherdate = '" + day.Date.ToString(strCommonDateFormat, System.Globalization.CultureInfo.InvariantCulture) + "'", "vouchernumber ASC,voucherdate ASC,vendorcode ASC,productcode ASC,salequantity ASC");
@@ -222,8 +222,8 @@ namespace FileInspection
                                 fs.Close();
                                 hash = getMd5Hash(hashDIR);
 
-                                string FileSource =VERIFIEDFOLDERPATH + "\\"+ selection + "_" + int.Parse(DIST_ID).ToString() +"_"+ day.Date.ToString("yyyyMMdd") + "."+ FILEEXTENSION;
-                                string FileSourceDest =VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_" + hash + "." + FILEEXTENSION;
+                                string FileSource =VERIFIEDFOLDERPATH + "/"+ selection + "_" + int.Parse(DIST_ID).ToString() +"_"+ day.Date.ToString("yyyyMMdd") + "."+ FILEEXTENSION;
+                                string FileSourceDest =VERIFIEDFOLDERPATH + "/" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_" + hash + "." + FILEEXTENSION;
 
                                 File.Move(FileSource, FileSourceDest);
                                 hashDIR = "";
@@ -240,12 +240,12 @@ namespace FileInspection
                                 {
                                     txtToDt.WriteToLogFile("splitFileDaywiseNewNaming ", "Blank File with DATERANGE '" + StartDate + "' To '" + EndDate + "'");
                                     MailErrorBody = MailErrorBody + distName + " : " + DIST_ERPCODE + " Blank File with DATERANGE '" + StartDate + "' To '" + EndDate + "' <br/> ";
-                                    if (File.Exists(FOLDERPATH + "\\" + filename + ".txt"))
+                                    if (File.Exists(FOLDERPATH + "/" + filename + ".txt"))
                                     {
-                                        File.Copy(FOLDERPATH + "\\" + filename + ".txt", MovedBlankFiles + "\\" + filename + ".txt", true);
-                                        File.Delete(FOLDERPATH + "\\" + filename + ".txt");
+                                        File.Copy(FOLDERPATH + "/" + filename + ".txt", MovedBlankFiles + "/" + filename + ".txt", true);
+                                        File.Delete(FOLDERPATH + "/" + filename + ".txt");
 
-                                        list.Remove(FOLDERPATH + "\\" + filename + ".txt");
+                                        list.Remove(FOLDERPATH + "/" + filename + ".txt");
                                     }
                                 }
                             }
@@ -264,12 +264,12 @@ namespace FileInspection
                             string filePattern = selection + "_" + int.Parse(DIST_ID).ToString() + "_*." + FILEEXTENSION;
                             System.IO.FileInfo[] Files = DirInfo.GetFiles(filePattern);
                             if (Files.Length == 0)
-                                fs = File.Create(VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + DateTime.Today.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                fs = File.Create(VERIFIEDFOLDERPATH + "/" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + DateTime.Today.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                             else
                             {
-                                System.IO.File.Delete(VERIFIEDFOLDERPATH + "\\" + Files[0].Name);
+                                System.IO.File.Delete(VERIFIEDFOLDERPATH + "/" + Files[0].Name);
 
-                                fs = File.Create(VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + DateTime.Today.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                fs = File.Create(VERIFIEDFOLDERPATH + "/" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + DateTime.Today.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                             }
                             streamWriter = new System.IO.StreamWriter(fs);
                             foreach (DataRow dr in dtCSV.Rows)
@@ -290,8 +290,8 @@ namespace FileInspection
 
                             hash = getMd5Hash(hashDIR);
 
-                            string FileSource = VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_"+ DateTime.Today.Date.ToString("yyyyMMdd")+ "."+ FILEEXTENSION;
-                            string FileSourceDest = VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_"+ DateTime.Today.Date.ToString("yyyyMMdd") + "_" + hash + "." + FILEEXTENSION;
+                            string FileSource = VERIFIEDFOLDERPATH + "/" + selection + "_" + int.Parse(DIST_ID).ToString() + "_"+ DateTime.Today.Date.ToString("yyyyMMdd")+ "."+ FILEEXTENSION;
+                            string FileSourceDest = VERIFIEDFOLDERPATH + "/" + selection + "_" + int.Parse(DIST_ID).ToString() + "_"+ DateTime.Today.Date.ToString("yyyyMMdd") + "_" + hash + "." + FILEEXTENSION;
 
                             File.Move(FileSource, FileSourceDest);
                             hashDIR = "";
@@ -367,12 +367,12 @@ namespace FileInspection
             {
                 DateTime lastday = date.AddMonths(1).AddDays(-1);
 
-                if (!File.Exists(VERIFIEDFOLDERPATH+"\\"+ filename + "_" + lastday.Date.ToString("dd/MM/yyyy") + ".txt"))
-                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + filename + "_" + lastday.Date.ToString("dd/MM/yyyy") + ".txt");
+                if (!File.Exists(VERIFIEDFOLDERPATH+"/"+ filename + "_" + lastday.Date.ToString("dd/MM/yyyy") + ".txt"))
+                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + filename + "_" + lastday.Date.ToString("dd/MM/yyyy") + ".txt");
                 else
                 {
-                    System.IO.File.Delete(VERIFIEDFOLDERPATH + "\\" + filename + "_" + lastday.Date.ToString("dd/MM/yyyy") + ".txt");
-                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + filename + "_" + lastday.Date.ToString("dd/MM/yyyy") + ".txt");
+                    System.IO.File.Delete(VERIFIEDFOLDERPATH + "/" + filename + "_" + lastday.Date.ToString("dd/MM/yyyy") + ".txt");
+                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + filename + "_" + lastday.Date.ToString("dd/MM/yyyy") + ".txt");
                 }
                 streamWriter = new System.IO.StreamWriter(fs);
                 string whereclause = " voucherdate >= '" + date.Date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "' and  voucherdate <= '" + lastday.Date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "'";
@@ -397,12 +397,12 @@ namespace FileInspection
               
 
 
-                File.Move(VERIFIEDFOLDERPATH + "\\" + filename + "_" + lastday.Date.ToString("dd/MM/yyyy") + ".txt", VERIFIEDFOLDERPATH + "\\" + filename + "_" + lastday.Date.ToString("dd/MM/yyyy") + "_" + hash + ".txt");
+                File.Move(VERIFIEDFOLDERPATH + "/" + filename + "_" + lastday.Date.ToString("dd/MM/yyyy") + ".txt", VERIFIEDFOLDERPATH + "/" + filename + "_" + lastday.Date.ToString("dd/MM/yyyy") + "_" + hash + ".txt");
 
                 hashDIR = "";
 
                 strWriteLine = "";
-                sr1 = File.OpenText(VERIFIEDFOLDERPATH + "\\" + filename + "_" + lastday.Date.ToString("dd/MM/yyyy") + "_" + hash + ".txt");
+                sr1 = File.OpenText(VERIFIEDFOLDERPATH + "/" + filename + "_" + lastday.Date.ToString("dd/MM/yyyy") + "_" + hash + ".txt");
 
                 while ((strWriteLine = sr1.ReadLine()) != null)
                 {
@@ -431,7 +431,7 @@ namespace FileInspection
                             zip.AddFile(fi.FullName, "");
                         }
 
-                        zip.Save(zipPath + "\\" + zipName1 + ".zip");
+                        zip.Save(zipPath + "/" + zipName1 + ".zip");
                     }
                 }
                 txtToDt.WriteToLogFile("Zip() ", "End");
@@ -444,32 +444,6 @@ namespace FileInspection
         private void OnApplicationExit(object sender, EventArgs e)
         {
            
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
-        }
-
-        private void InitializeComponent()
-        {
-            this.folderBrowserDialog1 = new System.Windows.Forms.FolderBrowserDialog();
-            this.SuspendLayout();
-            // 
-            // MainForm
-            // 
-            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
-            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.ClientSize = new System.Drawing.Size(540, 234);
-            this.Name = "MainForm";
-            this.Load += new System.EventHandler(this.MainForm_Load);
-            this.ResumeLayout(false);
-
-            System.Windows.Forms.Application.ApplicationExit += new EventHandler(this.OnApplicationExit);
         }
     }
 }

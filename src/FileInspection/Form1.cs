@@ -19,7 +19,7 @@ namespace FileInspection
                 txtToDt.WriteToLogFile("splitFileDaywiseFromDBaseFirstTime ", "Create daywise files from database Started");
 
                 if (IFIToolEXEPath != "")
-                    dsXML.ReadXml(IFIToolEXEPath + "\\Settings.xml");
+                    dsXML.ReadXml(IFIToolEXEPath + "/" + ClientAlias + "_Settings.xml");
                 else
                     dsXML.ReadXml(settingsFilePath);
                
@@ -159,11 +159,11 @@ namespace FileInspection
                                 FileInfo[] fInfo = di1.GetFiles(strFileName);
                                 
                                 if (fInfo.Length == 0)
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 else
                                 {
-                                    File.Delete(VERIFIEDFOLDERPATH + "\\" + fInfo[0].Name);
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    File.Delete(VERIFIEDFOLDERPATH + "/" + fInfo[0].Name);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 }
 
                                 streamWriter = new StreamWriter(fs);
@@ -189,8 +189,8 @@ namespace FileInspection
                                 checkSumValue = getMd5Hash(compareToWriteContent);
 
                                 {
-                                    File.Move(VERIFIEDFOLDERPATH + "\\" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION,
-                                              VERIFIEDFOLDERPATH + "\\" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_" + checkSumValue + "." + FILEEXTENSION);
+                                    File.Move(VERIFIEDFOLDERPATH + "/" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION,
+                                              VERIFIEDFOLDERPATH + "/" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_" + checkSumValue + "." + FILEEXTENSION);
                                 }
 
                                 compareToWriteContent = "";
@@ -274,11 +274,11 @@ namespace FileInspection
                                 FileInfo[] fInfo = di1.GetFiles(strFileName);
 
                                 if (fInfo.Length == 0)
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 else
                                 {
-                                    File.Delete(VERIFIEDFOLDERPATH + "\\" + fInfo[0].Name);
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    File.Delete(VERIFIEDFOLDERPATH + "/" + fInfo[0].Name);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 }
 
                                 streamWriter = new StreamWriter(fs);
@@ -302,8 +302,8 @@ namespace FileInspection
                                 checkSumValue = getMd5Hash(compareToWriteContent);
 
                                {
-                                    File.Move(VERIFIEDFOLDERPATH + "\\" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION,
-                                              VERIFIEDFOLDERPATH + "\\" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_" + checkSumValue + "." + FILEEXTENSION);
+                                    File.Move(VERIFIEDFOLDERPATH + "/" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION,
+                                              VERIFIEDFOLDERPATH + "/" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_" + checkSumValue + "." + FILEEXTENSION);
                                 }
                                 compareToWriteContent = "";
                             }
@@ -387,11 +387,11 @@ namespace FileInspection
                                 FileInfo[] fInfo = di1.GetFiles(strFileName);
 
                                 if (fInfo.Length == 0)
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 else
                                 {
-                                    File.Delete(VERIFIEDFOLDERPATH + "\\" + fInfo[0].Name);
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    File.Delete(VERIFIEDFOLDERPATH + "/" + fInfo[0].Name);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 }
 
                                 streamWriter = new StreamWriter(fs);
@@ -415,8 +415,8 @@ namespace FileInspection
                                 checkSumValue = getMd5Hash(compareToWriteContent);
 
                                {
-                                    File.Move(VERIFIEDFOLDERPATH + "\\" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION,
-                                              VERIFIEDFOLDERPATH + "\\" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_" + checkSumValue + "." + FILEEXTENSION);
+                                    File.Move(VERIFIEDFOLDERPATH + "/" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION,
+                                              VERIFIEDFOLDERPATH + "/" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_" + checkSumValue + "." + FILEEXTENSION);
                                 }
                                 compareToWriteContent = "";
                             }
@@ -538,7 +538,7 @@ namespace FileInspection
             string strRunningClient = string.Empty;
             string strCurrentProcessPath = current.MainModule.FileName;
             string strRunningClientPath = strCurrentProcessPath.Substring(3, (strCurrentProcessPath.Length - 3));
-            string strCurrentClientFolder = strRunningClientPath.Substring(0, strRunningClientPath.IndexOf("\\"));
+            string strCurrentClientFolder = strRunningClientPath.Substring(0, strRunningClientPath.IndexOf(Path.DirectorySeparatorChar));
 
             foreach (Process process in processes)
             {
@@ -548,7 +548,7 @@ namespace FileInspection
                     //Make sure that the process is running from the exe file.
                     strRunningClient = process.MainModule.FileName;
                     string strRunningClientPath1 = strRunningClient.Substring(3, (strRunningClient.Length - 3));
-                    string strRunningClientFolder = strRunningClientPath1.Substring(0, strRunningClientPath1.IndexOf("\\"));
+                    string strRunningClientFolder = strRunningClientPath1.Substring(0, strRunningClientPath1.IndexOf(Path.DirectorySeparatorChar));
 
                     txtToDt.WriteToLogFile("strRunningClientFolder ",
                                             strRunningClientFolder);

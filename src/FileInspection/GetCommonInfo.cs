@@ -1,4 +1,3 @@
-using FileInspectionLibrary.Interfaces;
 using System;
 using System.Data;
 using System.Data.SqlClient;
@@ -56,7 +55,7 @@ namespace FileInspection {
                     }
                     string header = "";
 
-                    using (r = new StreamReader(FOLDERPATH + "/" + filename, Encoding.Default))
+                    using (r = new StreamReader(FOLDERPATH + "/" + filename, Encoding.GetEncoding(1252)))
                     {
                         header = r.ReadLine();
                         content = header + r.ReadToEnd();
@@ -452,7 +451,7 @@ namespace FileInspection {
             if (blnAddFile)
             {
                 txtToDt.iniFileCreationBILLCSV(FOLDERPATH, filename, FIELDSEPARATOR);
-                using (r = new StreamReader(FOLDERPATH + "/" + filename, Encoding.Default))
+                using (r = new StreamReader(FOLDERPATH + "/" + filename, Encoding.GetEncoding(1252)))
                 {
                     r.ReadToEnd();
                     _Detected = r.CurrentEncoding;
@@ -542,7 +541,7 @@ namespace FileInspection {
                 txtToDt.iniFileCreationCLCSV(FOLDERPATH, filename, FIELDSEPARATOR);
                 DataTable dt;
                 string detected = "";
-                using (r = new StreamReader(FOLDERPATH + "/" + filename, Encoding.Default))
+                using (r = new StreamReader(FOLDERPATH + "/" + filename, Encoding.GetEncoding(1252)))
                 {
                     r.ReadToEnd();
                     _Detected = r.CurrentEncoding;

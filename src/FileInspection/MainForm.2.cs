@@ -258,15 +258,15 @@ namespace FileInspection
                                                                     {
                                                                         if (IMPORTAT == "SERVER")
                                                                             EntryInFileWiseHashCode(validName + "_PeriodRejected", fileToCheck.Name, "IN", dtSALES, flagIN);
-                                                                        File.Copy(FOLDERPATH + "\\" + fileToCheck.Name.ToString(), PeriodRejectedDiffPath + "\\" + fileToCheck.Name.ToString(), true);
-                                                                        File.Delete(FOLDERPATH + "\\" + fileToCheck.Name.ToString());
-                                                                        list.Remove(FOLDERPATH + "\\" + fileToCheck.Name);
+                                                                        File.Copy(FOLDERPATH + "/" + fileToCheck.Name.ToString(), PeriodRejectedDiffPath + "/" + fileToCheck.Name.ToString(), true);
+                                                                        File.Delete(FOLDERPATH + "/" + fileToCheck.Name.ToString());
+                                                                        list.Remove(FOLDERPATH + "/" + fileToCheck.Name);
                                                                     }
                                                                     else if (isFileForOld)
                                                                     {
-                                                                        File.Copy(FOLDERPATH + "\\" + fileToCheck.Name.ToString(), PeriodRejectedOldPath + "\\" + fileToCheck.Name.ToString(), true);
-                                                                        File.Delete(FOLDERPATH + "\\" + fileToCheck.Name.ToString());
-                                                                        list.Remove(FOLDERPATH + "\\" + fileToCheck.Name);
+                                                                        File.Copy(FOLDERPATH + "/" + fileToCheck.Name.ToString(), PeriodRejectedOldPath + "/" + fileToCheck.Name.ToString(), true);
+                                                                        File.Delete(FOLDERPATH + "/" + fileToCheck.Name.ToString());
+                                                                        list.Remove(FOLDERPATH + "/" + fileToCheck.Name);
                                                                     }
                                                                     txtToDt.WriteToLogFile("MainForm_Load ", "Period Rejected File " + fileToCheck.Name + " ");
                                                                     MailErrorBody = MailErrorBody + " Period Rejected File " + fileToCheck.Name;
@@ -352,15 +352,15 @@ namespace FileInspection
                                                                     {
                                                                         if (IMPORTAT == "SERVER")
                                                                             EntryInFileWiseHashCode(validName + "_PeriodRejected", fileToCheck.Name, "DN", dtSALES, flagDN);
-                                                                        File.Copy(FOLDERPATH + "\\" + fileToCheck.Name.ToString(), PeriodRejectedDiffPath + "\\" + fileToCheck.Name.ToString(), true);
-                                                                        File.Delete(FOLDERPATH + "\\" + fileToCheck.Name.ToString());
-                                                                        list.Remove(FOLDERPATH + "\\" + fileToCheck.Name.ToString());
+                                                                        File.Copy(FOLDERPATH + "/" + fileToCheck.Name.ToString(), PeriodRejectedDiffPath + "/" + fileToCheck.Name.ToString(), true);
+                                                                        File.Delete(FOLDERPATH + "/" + fileToCheck.Name.ToString());
+                                                                        list.Remove(FOLDERPATH + "/" + fileToCheck.Name.ToString());
                                                                     }
                                                                     else if (isFileForOld)
                                                                     {
-                                                                        File.Copy(FOLDERPATH + "\\" + fileToCheck.Name.ToString(), PeriodRejectedOldPath + "\\" + fileToCheck.Name.ToString(), true);
-                                                                        File.Delete(FOLDERPATH + "\\" + fileToCheck.Name.ToString());
-                                                                        list.Remove(FOLDERPATH + "\\" + fileToCheck.Name.ToString());
+                                                                        File.Copy(FOLDERPATH + "/" + fileToCheck.Name.ToString(), PeriodRejectedOldPath + "/" + fileToCheck.Name.ToString(), true);
+                                                                        File.Delete(FOLDERPATH + "/" + fileToCheck.Name.ToString());
+                                                                        list.Remove(FOLDERPATH + "/" + fileToCheck.Name.ToString());
                                                                     }
                                                                     txtToDt.WriteToLogFile("MainForm_Load ", "Period Rejected File " + fileToCheck.Name + " ");
                                                                     MailErrorBody = MailErrorBody + " Period Rejected File " + fileToCheck.Name;
@@ -464,15 +464,15 @@ namespace FileInspection
                                                                     {
                                                                         if (IMPORTAT == "SERVER")
                                                                             EntryInFileWiseHashCode(validName + "_PeriodRejected", fileToCheck.Name, "OT", dtSALES, flagOT);
-                                                                        File.Copy(FOLDERPATH + "\\" + fileToCheck.Name.ToString(), PeriodRejectedDiffPath + "\\" + fileToCheck.Name.ToString(), true);
-                                                                        File.Delete(FOLDERPATH + "\\" + fileToCheck.Name.ToString());
-                                                                        list.Remove(FOLDERPATH + "\\" + fileToCheck.Name.ToString());
+                                                                        File.Copy(FOLDERPATH + "/" + fileToCheck.Name.ToString(), PeriodRejectedDiffPath + "/" + fileToCheck.Name.ToString(), true);
+                                                                        File.Delete(FOLDERPATH + "/" + fileToCheck.Name.ToString());
+                                                                        list.Remove(FOLDERPATH + "/" + fileToCheck.Name.ToString());
                                                                     }
                                                                     else if (isFileForOld)
                                                                     {
-                                                                        File.Copy(FOLDERPATH + "\\" + fileToCheck.Name.ToString(), PeriodRejectedOldPath + "\\" + fileToCheck.Name.ToString(), true);
-                                                                        File.Delete(FOLDERPATH + "\\" + fileToCheck.Name.ToString());
-                                                                        list.Remove(FOLDERPATH + "\\" + fileToCheck.Name.ToString());
+                                                                        File.Copy(FOLDERPATH + "/" + fileToCheck.Name.ToString(), PeriodRejectedOldPath + "/" + fileToCheck.Name.ToString(), true);
+                                                                        File.Delete(FOLDERPATH + "/" + fileToCheck.Name.ToString());
+                                                                        list.Remove(FOLDERPATH + "/" + fileToCheck.Name.ToString());
                                                                     }
                                                                     txtToDt.WriteToLogFile("MainForm_Load ", "Period Rejected File " + fileToCheck.Name + " ");
                                                                     MailErrorBody = MailErrorBody + " Period Rejected File " + fileToCheck.Name;
@@ -759,7 +759,7 @@ namespace FileInspection
 
                         DirectoryInfo ReceivedDirectoryInfo = new DirectoryInfo(ReceivePath);
                         int receiveFilesCount = ReceivedDirectoryInfo.GetFiles("*.txt").Length;
-                        processDMLMonitoring.AddEntryInMonitoringDatabase(strSQLiteConn, COMPANYALIAS, 0, IFIToolEXEPath + "\\Log" + "\\", logFile, "Info", "No. of files in Receive " + receiveFilesCount, "0", 0, "FileInspection_IFI", "", "", System.Configuration.ConfigurationSettings.AppSettings["ProjectForAlert"].ToString());
+                        processDMLMonitoring.AddEntryInMonitoringDatabase(strSQLiteConn, COMPANYALIAS, 0, IFIToolEXEPath + "/Log" + "/", logFile, "Info", "No. of files in Receive " + receiveFilesCount, "0", 0, "FileInspection_IFI", "", "", System.Configuration.ConfigurationSettings.AppSettings["ProjectForAlert"].ToString());
                     }
                 }
             }

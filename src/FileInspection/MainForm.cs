@@ -367,7 +367,7 @@ namespace FileInspection
            {
                if (string.IsNullOrEmpty(logStatus))
                {
-                   genericLogger.GenericError("source file path " + strReceiveFinalPath + "\\" + strFullFileName + " - Destination path - " + backupTxtFilePath + "\\" + strFullFileName + ". DistributorId = '" + strFileDistId +
+                   genericLogger.GenericError("source file path " + strReceiveFinalPath + "/" + strFullFileName + " - Destination path - " + backupTxtFilePath + "/" + strFullFileName + ". DistributorId = '" + strFileDistId +
                                           "' AND FileType = '" + strFileType +
                                           "' AND Date = '" + strFileDate + "' AND HashCode = '" + strFileHashCode + "' ", "Info", "CopyFileFromFolder()", null);
                }

@@ -16,9 +16,9 @@ namespace FileInspection
 {
     class TextToDataTable
     {
-        readonly string logFile = "\\InspectionLog_" + DateTime.Now.Date.ToString("yyyyMMdd") + ".txt";
-        readonly string logConsolidtaedFile = "\\InspectionConsolidatedLog_" + DateTime.Now.Date.ToString("yyyyMMdd") + ".txt";
-        readonly string strAppLogFile = "\\AppErrorLog.txt";
+        readonly string logFile = "/InspectionLog_" + DateTime.Now.Date.ToString("yyyyMMdd") + ".txt";
+        readonly string logConsolidtaedFile = "/InspectionConsolidatedLog_" + DateTime.Now.Date.ToString("yyyyMMdd") + ".txt";
+        readonly string strAppLogFile = "/AppErrorLog.txt";
        static FileStream writer;
         StreamWriter streamWriter;
 
@@ -187,7 +187,7 @@ namespace FileInspection
 
         public void iniFileCreationPR(string dirName, string filenm)
         {
-            using (FileStream fs = new FileStream(dirName + "\\schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
+            using (FileStream fs = new FileStream(dirName + "/schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
             {
                 using (StreamWriter sw = new StreamWriter(fs))
                 {
@@ -208,7 +208,7 @@ namespace FileInspection
         }
         public void iniFileCreationPRCSV(string dirName, string filenm, string delimiter)
         {
-            using (FileStream fs = new FileStream(dirName + "\\schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
+            using (FileStream fs = new FileStream(dirName + "/schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
             {
                 using (StreamWriter sw = new StreamWriter(fs))
                 {
@@ -237,7 +237,7 @@ namespace FileInspection
         }
         public void iniFileCreationOS(string dirName, string filenm)
         {
-            using (FileStream fs = new FileStream(dirName + "\\schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
+            using (FileStream fs = new FileStream(dirName + "/schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
             {
                 using (StreamWriter sw = new StreamWriter(fs))
                 {
@@ -257,7 +257,7 @@ namespace FileInspection
         }
         public void iniFileCreationCL(string dirName, string filenm)
         {
-            using (FileStream fs = new FileStream(dirName + "\\schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
+            using (FileStream fs = new FileStream(dirName + "/schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
             {
                 using (StreamWriter sw = new StreamWriter(fs))
                 {
@@ -278,7 +278,7 @@ namespace FileInspection
 
         public void iniFileCreationCLCSV(string dirName, string filenm, string delimiter)
         {
-            using (FileStream fs = new FileStream(dirName + "\\schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
+            using (FileStream fs = new FileStream(dirName + "/schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
             {
                 using (StreamWriter sw = new StreamWriter(fs))
                 {
@@ -312,7 +312,7 @@ namespace FileInspection
         }
         public void iniFileCreationOSCSV(string dirName, string filenm, string delimiter)
         {
-            using (FileStream fs = new FileStream(dirName + "\\schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
+            using (FileStream fs = new FileStream(dirName + "/schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
             {
                 using (StreamWriter sw = new StreamWriter(fs))
                 {
@@ -333,7 +333,7 @@ namespace FileInspection
         }
         public void iniFileCreationIN(string dirName, string filenm)
         {
-            using (FileStream fs = new FileStream(dirName + "\\schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
+            using (FileStream fs = new FileStream(dirName + "/schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
             {
                 using (StreamWriter sw = new StreamWriter(fs))
                 {
@@ -360,7 +360,7 @@ namespace FileInspection
         }
         public void iniFileCreationINCSV(string dirName, string filenm, string delimiter)
         {
-            using (FileStream fs = new FileStream(dirName + "\\schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
+            using (FileStream fs = new FileStream(dirName + "/schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
             {
                 using (StreamWriter sw = new StreamWriter(fs))
                 {
@@ -401,7 +401,7 @@ namespace FileInspection
         }
         public void iniFileCreationRT(string dirName, string filenm)
         {
-            using (FileStream fs = new FileStream(dirName + "\\schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
+            using (FileStream fs = new FileStream(dirName + "/schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
             {
                 using (StreamWriter sw = new StreamWriter(fs))
                 {
@@ -429,7 +429,7 @@ namespace FileInspection
         }
         public void iniFileCreationRTCSV(string dirName, string filenm, string delimiter)
         {
-            using (FileStream fs = new FileStream(dirName + "\\schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
+            using (FileStream fs = new FileStream(dirName + "/schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
             {
                 using (StreamWriter sw = new StreamWriter(fs))
                 {
@@ -457,7 +457,7 @@ namespace FileInspection
         }
         public void iniFileCreationBILL(string dirName, string filenm)
         {
-            using (FileStream fs = new FileStream(dirName + "\\schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
+            using (FileStream fs = new FileStream(dirName + "/schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
             {
                 using (StreamWriter sw = new StreamWriter(fs))
                 {
@@ -484,7 +484,7 @@ namespace FileInspection
 
         public void iniFileCreationBILLCSV(string dirName, string filenm, string delimiter)
         {
-            using (FileStream fs = new FileStream(dirName + "\\schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
+            using (FileStream fs = new FileStream(dirName + "/schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
             {
                 using (StreamWriter sw = new StreamWriter(fs))
                 {
@@ -510,7 +510,7 @@ namespace FileInspection
         }
         public void iniFileCreationDN(string dirName, string filenm)
         {
-            using (FileStream fs = new FileStream(dirName + "\\schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
+            using (FileStream fs = new FileStream(dirName + "/schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
             {
                 using (StreamWriter sw = new StreamWriter(fs))
                 {
@@ -537,7 +537,7 @@ namespace FileInspection
         }
         public void iniFileCreationDNCSV(string dirName, string filenm, string delimiter)
         {
-            using (FileStream fs = new FileStream(dirName + "\\schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
+            using (FileStream fs = new FileStream(dirName + "/schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
             {
                 using (StreamWriter sw = new StreamWriter(fs))
                 {
@@ -578,7 +578,7 @@ namespace FileInspection
         }
         public void iniFileCreationCOMDNCSV(string dirName, string filenm, string delimiter)
         {
-            using (FileStream fs = new FileStream(dirName + "\\schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
+            using (FileStream fs = new FileStream(dirName + "/schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
             {
                 using (StreamWriter sw = new StreamWriter(fs))
                 {
@@ -625,7 +625,7 @@ namespace FileInspection
         {
             try
             {
-                using (FileStream fs = new FileStream(dirName + "\\schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
+                using (FileStream fs = new FileStream(dirName + "/schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
                 {
                     using (StreamWriter sw = new StreamWriter(fs))
                     {
@@ -655,7 +655,7 @@ namespace FileInspection
         {
             try
             {
-                using (FileStream fs = new FileStream(dirName + "\\schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
+                using (FileStream fs = new FileStream(dirName + "/schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
                 {
                     using (StreamWriter sw = new StreamWriter(fs))
                     {
@@ -694,7 +694,7 @@ namespace FileInspection
         {
             try
             {
-                using (FileStream fs = new FileStream(dirName + "\\schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
+                using (FileStream fs = new FileStream(dirName + "/schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
                 {
                     using (StreamWriter sw = new StreamWriter(fs))
                     {
@@ -722,7 +722,7 @@ namespace FileInspection
         {
             try
             {
-                using (FileStream fs = new FileStream(dirName + "\\schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
+                using (FileStream fs = new FileStream(dirName + "/schema.ini", System.IO.FileMode.Create, System.IO.FileAccess.Write))
                 {
                     using (StreamWriter sw = new StreamWriter(fs))
                     {
@@ -773,36 +773,36 @@ namespace FileInspection
 
                     if (workingDirectory != "")
                     {
-                        if (!Directory.Exists(workingDirectory + "\\Log"))
+                        if (!Directory.Exists(workingDirectory + "/Log"))
                         {
-                            System.IO.Directory.CreateDirectory(workingDirectory + "\\Log");
+                            System.IO.Directory.CreateDirectory(workingDirectory + "/Log");
                         }
 
-                        if (!File.Exists(workingDirectory + "\\Log" + logFile))
+                        if (!File.Exists(workingDirectory + "/Log" + logFile))
                         {
-                            writer = File.Create(workingDirectory + "\\Log" + logFile);
+                            writer = File.Create(workingDirectory + "/Log" + logFile);
                         }
                         else
                         {
-                            writer = File.Open(workingDirectory + "\\Log" + logFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
+                            writer = File.Open(workingDirectory + "/Log" + logFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
                         }
                         streamWriter = new StreamWriter(writer);
                         streamWriter.WriteLine(DateTime.Now + " : " + FunctionName + " ### " + message);
                     }
                     else
                     {
-                        if (!Directory.Exists(workingDirectory + "\\Log"))
+                        if (!Directory.Exists(workingDirectory + "/Log"))
                         {
-                            System.IO.Directory.CreateDirectory(workingDirectory + "\\Log");
+                            System.IO.Directory.CreateDirectory(workingDirectory + "/Log");
                         }
 
-                        if (!File.Exists(workingDirectory + "\\Log" + logFile))
+                        if (!File.Exists(workingDirectory + "/Log" + logFile))
                         {
-                            writer = File.Create(workingDirectory + "\\Log" + logFile);
+                            writer = File.Create(workingDirectory + "/Log" + logFile);
                         }
                         else
                         {
-                            writer = File.Open(workingDirectory + "\\Log" + logFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
+                            writer = File.Open(workingDirectory + "/Log" + logFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
                         }
                         streamWriter = new StreamWriter(writer);
                         streamWriter.WriteLine(DateTime.Now + " : " + FunctionName + " ### " + message);
@@ -844,26 +844,26 @@ namespace FileInspection
                 string logFilePath = "";
 
                 if (workingDirectory != "") {
-                    if (!Directory.Exists(workingDirectory + "\\Log")) {
-                        System.IO.Directory.CreateDirectory(workingDirectory + "\\Log");
+                    if (!Directory.Exists(workingDirectory + "/Log")) {
+                        System.IO.Directory.CreateDirectory(workingDirectory + "/Log");
                     }
 
-                    if (!File.Exists(workingDirectory + "\\Log" + logConsolidtaedFile)) {
-                        writer = File.Create(workingDirectory + "\\Log" + logConsolidtaedFile);
+                    if (!File.Exists(workingDirectory + "/Log" + logConsolidtaedFile)) {
+                        writer = File.Create(workingDirectory + "/Log" + logConsolidtaedFile);
                     } else {
-                        writer = File.Open(workingDirectory + "\\Log" + logConsolidtaedFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
+                        writer = File.Open(workingDirectory + "/Log" + logConsolidtaedFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
                     }
                     streamWriter = new StreamWriter(writer);
                     streamWriter.WriteLine(DateTime.Now + " : " + FunctionName + " ### " + message);
                 } else {
-                    if (!Directory.Exists(workingDirectory + "\\Log")) {
-                        System.IO.Directory.CreateDirectory(workingDirectory + "\\Log");
+                    if (!Directory.Exists(workingDirectory + "/Log")) {
+                        System.IO.Directory.CreateDirectory(workingDirectory + "/Log");
                     }
 
-                    if (!File.Exists(workingDirectory + "\\Log" + logConsolidtaedFile)) {
-                        writer = File.Create(workingDirectory + "\\Log" + logConsolidtaedFile);
+                    if (!File.Exists(workingDirectory + "/Log" + logConsolidtaedFile)) {
+                        writer = File.Create(workingDirectory + "/Log" + logConsolidtaedFile);
                     } else {
-                        writer = File.Open(workingDirectory + "\\Log" + logConsolidtaedFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
+                        writer = File.Open(workingDirectory + "/Log" + logConsolidtaedFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
                     }
                     streamWriter = new StreamWriter(writer);
                     streamWriter.WriteLine(DateTime.Now + " : " + FunctionName + " ### " + message);
@@ -886,18 +886,18 @@ namespace FileInspection
 
                 string logFilePath = "";
                
-                    if (!Directory.Exists(workingDirectory + "\\Log"))
+                    if (!Directory.Exists(workingDirectory + "/Log"))
                     {
-                        System.IO.Directory.CreateDirectory(workingDirectory + "\\Log");
+                        System.IO.Directory.CreateDirectory(workingDirectory + "/Log");
                     }
 
-                    if (!File.Exists(workingDirectory + "\\Log" + strAppLogFile))
+                    if (!File.Exists(workingDirectory + "/Log" + strAppLogFile))
                     {
-                        writer = File.Create(workingDirectory + "\\Log" + strAppLogFile);
+                        writer = File.Create(workingDirectory + "/Log" + strAppLogFile);
                     }
                     else
                     {
-                        writer = File.Open(workingDirectory + "\\Log" + strAppLogFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
+                        writer = File.Open(workingDirectory + "/Log" + strAppLogFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
                     }
                     streamWriter = new StreamWriter(writer);
                     streamWriter.WriteLine(DateTime.Now + " : " + FunctionName + " ### " + message);
@@ -924,7 +924,7 @@ namespace FileInspection
 
                 // Open the XML file.
                 XmlDocument xmlDoc = new XmlDocument();
-                xmlDoc.Load(".\\DistSettings.xml");
+                xmlDoc.Load("./DistSettings.xml");
 
                 // Create a new EncryptedXml object.
                 EncryptedXml exml = new EncryptedXml(xmlDoc);
@@ -945,7 +945,7 @@ namespace FileInspection
                 // object with the EncryptedData element.
                 EncryptedXml.ReplaceElement(xmlDoc.SelectSingleNode("/DistSettings") as XmlElement, edElement, false);
 
-                xmlDoc.Save(".\\encxml.xml");
+                xmlDoc.Save("./encxml.xml");
 
             }
             catch (CryptographicException e)
@@ -964,7 +964,7 @@ namespace FileInspection
                 XmlDocument xmlDoc = new XmlDocument();
 
                 // Load the XmlDocument with the XML.
-                xmlDoc.Load(".\\encxml.xml");
+                xmlDoc.Load("./encxml.xml");
 
                 // Find the EncryptedData element in the XmlDocument.
                 XmlElement encryptedElement = xmlDoc.GetElementsByTagName("EncryptedData")[0] as XmlElement;
@@ -982,7 +982,7 @@ namespace FileInspection
                 // Replace the encryptedData element with the plaintext XML
                 exml.ReplaceData(encryptedElement, rgbOutput);
 
-                xmlDoc.Save(".\\decxml.xml");
+                xmlDoc.Save("./decxml.xml");
             }
             catch (CryptographicException e)
             {
@@ -1016,7 +1016,7 @@ namespace FileInspection
                 {
 
 
-                    using (StreamReader input = System.IO.File.OpenText(path + @"\" + fileName))
+                    using (StreamReader input = System.IO.File.OpenText(path + @"/" + fileName))
                     {
                         while ((inputLine = input.ReadLine()) != null)
                         {
@@ -1195,7 +1195,7 @@ namespace FileInspection
                 int IS = 0;
                 try
                 {
-                    using (StreamReader input = System.IO.File.OpenText(path + @"\" + fileName))
+                    using (StreamReader input = System.IO.File.OpenText(path + @"/" + fileName))
                     {
                         while ((inputLine = input.ReadLine()) != null)
                         {

@@ -34,9 +34,9 @@ namespace FileInspection
                 double LM_FileSale = 0.0f;
 
 
-                FileInfo info = new FileInfo(ReceivePath + filename);
+                FileInfo info = new FileInfo(ReceivePath + "/" + filename);
 
-                using (r = new StreamReader(ReceivePath + filename, System.Text.Encoding.Default))
+                using (r = new StreamReader(ReceivePath + "/" + filename, System.Text.Encoding.GetEncoding(1252)))
                 {
                     fileContents = r.ReadToEnd();
                     _Detected = r.CurrentEncoding;
@@ -80,13 +80,13 @@ namespace FileInspection
                     if (POSTFIXTIMESTAMP.ToUpper() == "YES")
                     {
                         string filenewname = filename.Substring(0, filename.IndexOf('.')) + "_" + DateTime.Now.ToString("yyyyMMddhhmmss") + "." + FILEEXTENSION;
-                        File.Copy(FOLDERPATH + "\\" + filename, RejectedFilePath + "\\" + filenewname, true);
+                        File.Copy(FOLDERPATH + "/" + filename, RejectedFilePath + "/" + filenewname, true);
                     }
                     else
-                        File.Copy(FOLDERPATH + "\\" + filename, RejectedFilePath + "\\" + filename, true);
+                        File.Copy(FOLDERPATH + "/" + filename, RejectedFilePath + "/" + filename, true);
 
-                    File.Delete(FOLDERPATH + "\\" + filename);
-                    list.Remove(FOLDERPATH + "\\" + filename);
+                    File.Delete(FOLDERPATH + "/" + filename);
+                    list.Remove(FOLDERPATH + "/" + filename);
                     strNotificationMessage = strNotificationMessage + selection + ",";
                 }
                 else
@@ -346,20 +346,20 @@ namespace FileInspection
                                     {
                                         if (!IsApprovalRequired && IsDifferentialImport)
                                         {
-                                            if (File.Exists(FOLDERPATH + "\\" + filename))
+                                            if (File.Exists(FOLDERPATH + "/" + filename))
                                             {
-                                                File.Copy(FOLDERPATH + "\\" + filename, WHOLEFILEFOLDERPATH + "\\" + filename, true);
-                                                File.Delete(FOLDERPATH + "\\" + filename);
-                                                list.Remove(FOLDERPATH + "\\" + filename);
+                                                File.Copy(FOLDERPATH + "/" + filename, WHOLEFILEFOLDERPATH + "/" + filename, true);
+                                                File.Delete(FOLDERPATH + "/" + filename);
+                                                list.Remove(FOLDERPATH + "/" + filename);
                                             }
                                         }
                                         else
                                         {
-                                            if (File.Exists(FOLDERPATH + "\\" + filename))
+                                            if (File.Exists(FOLDERPATH + "/" + filename))
                                             {
-                                                File.Copy(FOLDERPATH + "\\" + filename, InspectedFilePath + "\\" + filename, true);
-                                                File.Delete(FOLDERPATH + "\\" + filename);
-                                                list.Remove(FOLDERPATH + "\\" + filename);
+                                                File.Copy(FOLDERPATH + "/" + filename, InspectedFilePath + "/" + filename, true);
+                                                File.Delete(FOLDERPATH + "/" + filename);
+                                                list.Remove(FOLDERPATH + "/" + filename);
                                             }
                                         }
                                     }
@@ -514,20 +514,20 @@ namespace FileInspection
                             {
                                 if (!IsApprovalRequired && IsDifferentialImport)
                                 {
-                                    if (File.Exists(FOLDERPATH + "\\" + filename))
+                                    if (File.Exists(FOLDERPATH + "/" + filename))
                                     {
-                                        File.Copy(FOLDERPATH + "\\" + filename, WHOLEFILEFOLDERPATH + "\\" + filename, true);
-                                        File.Delete(FOLDERPATH + "\\" + filename);
-                                        list.Remove(FOLDERPATH + "\\" + filename);
+                                        File.Copy(FOLDERPATH + "/" + filename, WHOLEFILEFOLDERPATH + "/" + filename, true);
+                                        File.Delete(FOLDERPATH + "/" + filename);
+                                        list.Remove(FOLDERPATH + "/" + filename);
                                     }
                                 }
                                 else
                                 {
-                                    if (File.Exists(FOLDERPATH + "\\" + filename))
+                                    if (File.Exists(FOLDERPATH + "/" + filename))
                                     {
-                                        File.Copy(FOLDERPATH + "\\" + filename, InspectedFilePath + "\\" + filename, true);
-                                        File.Delete(FOLDERPATH + "\\" + filename);
-                                        list.Remove(FOLDERPATH + "\\" + filename);
+                                        File.Copy(FOLDERPATH + "/" + filename, InspectedFilePath + "/" + filename, true);
+                                        File.Delete(FOLDERPATH + "/" + filename);
+                                        list.Remove(FOLDERPATH + "/" + filename);
                                     }
                                 }
 
@@ -551,20 +551,20 @@ namespace FileInspection
                 {
                     if (!IsApprovalRequired && IsDifferentialImport)
                     {
-                        if (File.Exists(FOLDERPATH + "\\" + filename))
+                        if (File.Exists(FOLDERPATH + "/" + filename))
                         {
-                            File.Copy(FOLDERPATH + "\\" + filename, WHOLEFILEFOLDERPATH + "\\" + filename, true);
-                            File.Delete(FOLDERPATH + "\\" + filename);
-                            list.Remove(FOLDERPATH + "\\" + filename);
+                            File.Copy(FOLDERPATH + "/" + filename, WHOLEFILEFOLDERPATH + "/" + filename, true);
+                            File.Delete(FOLDERPATH + "/" + filename);
+                            list.Remove(FOLDERPATH + "/" + filename);
                         }
                     }
                     else
                     {
-                        if (File.Exists(FOLDERPATH + "\\" + filename))
+                        if (File.Exists(FOLDERPATH + "/" + filename))
                         {
-                            File.Copy(FOLDERPATH + "\\" + filename, InspectedFilePath + "\\" + filename, true);
-                            File.Delete(FOLDERPATH + "\\" + filename);
-                            list.Remove(FOLDERPATH + "\\" + filename);
+                            File.Copy(FOLDERPATH + "/" + filename, InspectedFilePath + "/" + filename, true);
+                            File.Delete(FOLDERPATH + "/" + filename);
+                            list.Remove(FOLDERPATH + "/" + filename);
                         }
                     }
 

@@ -37,7 +37,7 @@ namespace FileInspection
             string encodingName = "";
             string s;
             using (r = new StreamReader(FOLDERPATH + "/" + filename,
-                Encoding.Default))
+                Encoding.GetEncoding(1252)))
             {
                 s = r.ReadToEnd();
                 // It returns the encoding used to decode and encode the data in the current instance:
@@ -314,7 +314,7 @@ namespace FileInspection
 
                 string s;
                 using (r = new StreamReader(FOLDERPATH + "/" + filename,
-                    Encoding.Default))
+                    Encoding.GetEncoding(1252)))
                 {
                     s = r.ReadToEnd();
                     // It returns the encoding used to decode and encode the data in the current instance:
@@ -398,12 +398,12 @@ namespace FileInspection
                             FileInfo[] Files = PickupDir.GetFiles(selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_*.txt");
                             if (Files.Length == 0)
                             {
-                                fileStream = File.Create(VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + ".txt");
+                                fileStream = File.Create(VERIFIEDFOLDERPATH + "/" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + ".txt");
                             }
                             else
                             {
-                                File.Delete(VERIFIEDFOLDERPATH + "\\" + Files[0].Name);
-                                fileStream = File.Create(VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + ".txt");
+                                File.Delete(VERIFIEDFOLDERPATH + "/" + Files[0].Name);
+                                fileStream = File.Create(VERIFIEDFOLDERPATH + "/" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + ".txt");
                             }
 
                             streamWriter = new StreamWriter(fileStream);
@@ -424,8 +424,8 @@ namespace FileInspection
                             streamWriter.Close();
                             fileStream.Close();
                             _md5Str = getMd5Hash(_md5Str);
-                            finalName = VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + ".txt";
-                            File.Move(finalName, VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_" + _md5Str + ".txt");
+                            finalName = VERIFIEDFOLDERPATH + "/" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + ".txt";
+                            File.Move(finalName, VERIFIEDFOLDERPATH + "/" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_" + _md5Str + ".txt");
                             _md5Str = "";
                         }
                     }
@@ -462,12 +462,12 @@ namespace FileInspection
 
                     if (dt.Rows.Count > 0)
                     {
-                        StreamReader sr = File.OpenText(FOLDERPATH + "\\" + filename + ".txt");
+                        StreamReader sr = File.OpenText(FOLDERPATH + "/" + filename + ".txt");
                         DataLineCreated = sr.ReadToEnd();
                         sr.Close();
                         _md5Str = getMd5Hash(DataLineCreated);
-                        finalName = FOLDERPATH + "\\" + filename + ".txt";
-                        File.Copy(finalName, VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + DateTime.Today.Date.ToString("yyyyMMdd") + "_" + _md5Str + ".txt", true);
+                        finalName = FOLDERPATH + "/" + filename + ".txt";
+                        File.Copy(finalName, VERIFIEDFOLDERPATH + "/" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + DateTime.Today.Date.ToString("yyyyMMdd") + "_" + _md5Str + ".txt", true);
                         _md5Str = "";
                     }
                 }

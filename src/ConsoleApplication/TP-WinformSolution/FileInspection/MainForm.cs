@@ -34,18 +34,18 @@ namespace FileInspection
 
             if (ImportPath == "")
                 ImportPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            if (!System.IO.Directory.Exists(ImportPath + "\\UNKNOWNCODES"))
+            if (!System.IO.Directory.Exists(ImportPath + "/UNKNOWNCODES"))
             {
-                System.IO.Directory.CreateDirectory(ImportPath + "\\UNKNOWNCODES");
+                System.IO.Directory.CreateDirectory(ImportPath + "/UNKNOWNCODES");
             }
 
-            if (System.IO.File.Exists(ImportPath + "\\UNKNOWNCODES" + "\\" + this.DIST_ERPCODE + "_" + distName + "_" + selection + "_MissingItemCode.csv"))
+            if (System.IO.File.Exists(ImportPath + "/UNKNOWNCODES" + "/" + this.DIST_ERPCODE + "_" + distName + "_" + selection + "_MissingItemCode.csv"))
             {
-                System.IO.File.Delete(ImportPath + "\\UNKNOWNCODES" + "\\" + this.DIST_ERPCODE + "_" + distName + "_" + selection + "_MissingItemCode.csv");
+                System.IO.File.Delete(ImportPath + "/UNKNOWNCODES" + "/" + this.DIST_ERPCODE + "_" + distName + "_" + selection + "_MissingItemCode.csv");
             }
-            if (System.IO.File.Exists(ImportPath + "\\UNKNOWNCODES" + "\\" + this.DIST_ERPCODE + "_" + distName + "_" + selection + "_MissingRetailerCode.csv"))
+            if (System.IO.File.Exists(ImportPath + "/UNKNOWNCODES" + "/" + this.DIST_ERPCODE + "_" + distName + "_" + selection + "_MissingRetailerCode.csv"))
             {
-                System.IO.File.Delete(ImportPath + "\\UNKNOWNCODES" + "\\" + this.DIST_ERPCODE + "_" + distName + "_" + selection + "_MissingRetailerCode.csv");
+                System.IO.File.Delete(ImportPath + "/UNKNOWNCODES" + "/" + this.DIST_ERPCODE + "_" + distName + "_" + selection + "_MissingRetailerCode.csv");
             }
 
             DataTable dtRETERR = new DataTable();
@@ -103,7 +103,7 @@ namespace FileInspection
                     if (iCount > 0)
                     {
                         //Create File for Missing Items						
-                        f = System.IO.File.Create(ImportPath + "\\UNKNOWNCODES" + "\\" + this.DIST_ERPCODE + "_" + distName + "_" + selection + "_MissingItemCode.csv");
+                        f = System.IO.File.Create(ImportPath + "/UNKNOWNCODES" + "/" + this.DIST_ERPCODE + "_" + distName + "_" + selection + "_MissingItemCode.csv");
                         streamWriter = new System.IO.StreamWriter(f);
                         streamWriter.WriteLine(headerErrorRow);
                         for (int x = 0; x < dtPRODERR.Rows.Count; x++)
@@ -116,7 +116,7 @@ namespace FileInspection
                     if (retInvoiceCount > 0)
                     {
                         //Create File for Missing Retailer
-                        fs = System.IO.File.Create(ImportPath + "\\UNKNOWNCODES" + "\\" + this.DIST_ERPCODE + "_" + distName + "_" + selection + "_MissingRetailerCode.csv");
+                        fs = System.IO.File.Create(ImportPath + "/UNKNOWNCODES" + "/" + this.DIST_ERPCODE + "_" + distName + "_" + selection + "_MissingRetailerCode.csv");
                         s = new System.IO.StreamWriter(fs);
                         s.WriteLine(headerErrorRow);
                         for (int x = 0; x < dtRETERR.Rows.Count; x++)
@@ -334,7 +334,7 @@ namespace FileInspection
 
                 string encType = "";
                 string contents = "";
-                using (StreamReader reader = r = new StreamReader(folderpath + "/" + filename, System.Text.Encoding.Default))
+                using (StreamReader reader = r = new StreamReader(folderpath + "/" + filename, System.Text.Encoding.GetEncoding(1252)))
                 {
                     contents = r.ReadToEnd();
                     _Detected = r.CurrentEncoding;

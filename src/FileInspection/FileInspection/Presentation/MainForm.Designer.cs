@@ -30,6 +30,18 @@ namespace FileInspection
         {
             this.components = new System.ComponentModel.Container();            
             this.folderBrowserDialog1 = new System.Windows.Forms.FolderBrowserDialog();            
+            this.SuspendLayout();
+            // 
+            // MainForm
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(540, 234);
+            this.Name = "MainForm";
+            this.Load += new System.EventHandler(this.MainForm_Load);
+            this.ResumeLayout(false);
+
+            System.Windows.Forms.Application.ApplicationExit += new System.EventHandler(this.OnApplicationExit);
         }
 
         #endregion

@@ -11,7 +11,6 @@ using System.Net.Mail;
 
 using MonitoringProcess;
 
-using CommonLibrary;
 using FileInspectionLibrary;
 
 namespace FileInspection
@@ -184,7 +183,7 @@ namespace FileInspection
         /// <summary>
         /// Log file name
         /// </summary>
-        string logFile = @"\InspectionLog_" +  DateTime.Now.Date.ToString("yyyyMMdd") + ".txt";
+        string logFile = @"/InspectionLog_" +  DateTime.Now.Date.ToString("yyyyMMdd") + ".txt";
 
         string strSQLiteConn = string.Empty;
          
@@ -211,7 +210,7 @@ namespace FileInspection
 
         private void MainForm_Load(object sender, EventArgs e)
         {
-         
+            startProcess();
         }
         #endregion
         

@@ -554,7 +554,7 @@ namespace FileInspection
                         {
                             //Reading Settings XML
                             if (IFIToolEXEPath != "")
-                                dsXML.ReadXml(IFIToolEXEPath + "\\" + ClientAlias + "_Settings.xml");
+                                dsXML.ReadXml(IFIToolEXEPath + "/" + ClientAlias + "_Settings.xml");
                             else
                             dsXML.ReadXml(settingsFilePath);
                             dtXML = dsXML.Tables["Settings"];
@@ -642,7 +642,7 @@ namespace FileInspection
 
                                     if (IsAlertSystem)
                                     {
-                                        objProcessDML.AddEntryInMonitoringDatabase(strSQLiteConn, COMPANYALIAS, 0, IFIToolEXEPath + "\\Log\\", logFile, "Info", "Started", "0", 0, "FileInspection_IFI", "", "", System.Configuration.ConfigurationSettings.AppSettings["ProjectForAlert"].ToString());
+                                        objProcessDML.AddEntryInMonitoringDatabase(strSQLiteConn, COMPANYALIAS, 0, IFIToolEXEPath + "/Log/", logFile, "Info", "Started", "0", 0, "FileInspection_IFI", "", "", System.Configuration.ConfigurationSettings.AppSettings["ProjectForAlert"].ToString());
                                     }
 
                                     if (ConString != "")
@@ -650,7 +650,7 @@ namespace FileInspection
                                         if (IsAlertSystem)
                                         {
                                             txtToDt.WriteToLogFile("MainForm_Load ", "AlertSystem ON");
-                                            objProcessDML.AddEntryInMonitoringDatabase(strSQLiteConn, COMPANYALIAS, 0, IFIToolEXEPath + "\\Log\\", logFile, "Alert", "", "", Double.Parse(System.Configuration.ConfigurationSettings.AppSettings["EstimatedTimeStartSpan"].ToString()), "FileInspection_IFI", FOLDERPATH, ClientAlias, System.Configuration.ConfigurationSettings.AppSettings["ProjectForAlert"].ToString());
+                                            objProcessDML.AddEntryInMonitoringDatabase(strSQLiteConn, COMPANYALIAS, 0, IFIToolEXEPath + "/Log/", logFile, "Alert", "", "", Double.Parse(System.Configuration.ConfigurationSettings.AppSettings["EstimatedTimeStartSpan"].ToString()), "FileInspection_IFI", FOLDERPATH, ClientAlias, System.Configuration.ConfigurationSettings.AppSettings["ProjectForAlert"].ToString());
 
                                         }
                                         else
@@ -863,13 +863,13 @@ namespace FileInspection
                                                                                 if (POSTFIXTIMESTAMP.ToUpper() == "YES")
                                                                                 {
                                                                                     string uniqname = fi1.Name.Substring(0, fi1.Name.IndexOf('.')) + "_" + DateTime.Now.ToString("yyyyMMddhhmmss") + "." + FILEEXTENSION;
-                                                                                    File.Copy(FOLDERPATH + "\\" + fi1.Name, RejectedFilePath + "\\" + uniqname, true);
+                                                                                    File.Copy(FOLDERPATH + "/" + fi1.Name, RejectedFilePath + "/" + uniqname, true);
 
                                                                                 }
                                                                                 else
-                                                                                    File.Copy(FOLDERPATH + "\\" + fi1.Name, RejectedFilePath + "\\" + fi1.Name, true);
-                                                                                File.Delete(FOLDERPATH + "\\" + fi1.Name);
-                                                                                list.Remove(FOLDERPATH + "\\" + fi1.Name);
+                                                                                    File.Copy(FOLDERPATH + "/" + fi1.Name, RejectedFilePath + "/" + fi1.Name, true);
+                                                                                File.Delete(FOLDERPATH + "/" + fi1.Name);
+                                                                                list.Remove(FOLDERPATH + "/" + fi1.Name);
                                                                             }
                                                                         }
                                                                         txtToDt.WriteToLogFile("MainForm_Load ", "Files Moved To Rejected Folder");
@@ -908,11 +908,11 @@ namespace FileInspection
                                                                         else
                                                                         {
                                                                             //Moving Received files to MovedReceiveIncompleteSets
-                                                                            if (File.Exists(ReceivePath + "\\" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequenceDist[fileCount] + "." + FILEEXTENSION))
+                                                                            if (File.Exists(ReceivePath + "/" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequenceDist[fileCount] + "." + FILEEXTENSION))
                                                                             {
-                                                                                File.Copy(ReceivePath + "\\" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequenceDist[fileCount] + "." + FILEEXTENSION, MovedReceiveIncompleteSets + "\\" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequenceDist[fileCount] + "." + FILEEXTENSION, true);
-                                                                                File.Delete(ReceivePath + "\\" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequenceDist[fileCount] + "." + FILEEXTENSION);
-                                                                                list.Remove(ReceivePath + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequenceDist[fileCount] + ".txt");
+                                                                                File.Copy(ReceivePath + "/" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequenceDist[fileCount] + "." + FILEEXTENSION, MovedReceiveIncompleteSets + "/" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequenceDist[fileCount] + "." + FILEEXTENSION, true);
+                                                                                File.Delete(ReceivePath + "/" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequenceDist[fileCount] + "." + FILEEXTENSION);
+                                                                                list.Remove(ReceivePath + "/" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequenceDist[fileCount] + ".txt");
                                                                             }
                                                                         }
                                                                     }
@@ -948,11 +948,11 @@ namespace FileInspection
                                                                         }
                                                                         else
                                                                         {
-                                                                            if (File.Exists(ReceivePath + "\\" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequence[fileCount] + "." + FILEEXTENSION))
+                                                                            if (File.Exists(ReceivePath + "/" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequence[fileCount] + "." + FILEEXTENSION))
                                                                             {
-                                                                                File.Copy(ReceivePath + "\\" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequence[fileCount] + "." + FILEEXTENSION, MovedReceiveIncompleteSets + "\\" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequence[fileCount] + "." + FILEEXTENSION, true);
-                                                                                File.Delete(ReceivePath + "\\" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequence[fileCount] + "." + FILEEXTENSION);
-                                                                                list.Remove(ReceivePath + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequence[fileCount] + ".txt");
+                                                                                File.Copy(ReceivePath + "/" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequence[fileCount] + "." + FILEEXTENSION, MovedReceiveIncompleteSets + "/" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequence[fileCount] + "." + FILEEXTENSION, true);
+                                                                                File.Delete(ReceivePath + "/" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequence[fileCount] + "." + FILEEXTENSION);
+                                                                                list.Remove(ReceivePath + "/" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequence[fileCount] + ".txt");
                                                                             }
                                                                         }
                                                                     }
@@ -962,9 +962,9 @@ namespace FileInspection
                                                             {
                                                                 foreach (FileInfo fi1 in di.GetFileSystemInfos(COMPANYALIAS + "_" + DIST_ERPCODE + "_*." + FILEEXTENSION))
                                                                 {
-                                                                    File.Copy(ReceivePath + "\\" + fi1.Name, MovedReceiveIncompleteSets + "\\" + fi1.Name, true);
-                                                                    File.Delete(ReceivePath + "\\" + fi1.Name);
-                                                                    list.Remove(ReceivePath + "\\" + fi1.Name);
+                                                                    File.Copy(ReceivePath + "/" + fi1.Name, MovedReceiveIncompleteSets + "/" + fi1.Name, true);
+                                                                    File.Delete(ReceivePath + "/" + fi1.Name);
+                                                                    list.Remove(ReceivePath + "/" + fi1.Name);
                                                                 }
                                                                 txtToDt.WriteToLogFile("MainForm_Load ", " No. of Files does not match requirement of " + TOTALFILES + " files, received " + noOfFiles + " files");
                                                                 MailErrorBody = MailErrorBody + distName + " : " + DIST_ERPCODE + ", No. of Files does not match requirement of " + TOTALFILES + " files, received " + noOfFiles + " files <br/> ";
@@ -1223,12 +1223,12 @@ namespace FileInspection
                                                                                 if (POSTFIXTIMESTAMP.ToUpper() == "YES")
                                                                                 {
                                                                                     string uniqname = fi1.Name.Substring(0, fi1.Name.IndexOf('.')) + "_" + DateTime.Now.ToString("yyyyMMddhhmmss") + "." + FILEEXTENSION;
-                                                                                    File.Copy(FOLDERPATH + "\\" + fi1.Name, RejectedFilePath + "\\" + uniqname, true);
+                                                                                    File.Copy(FOLDERPATH + "/" + fi1.Name, RejectedFilePath + "/" + uniqname, true);
                                                                                 }
                                                                                 else
-                                                                                    File.Copy(FOLDERPATH + "\\" + fi1.Name, RejectedFilePath + "\\" + fi1.Name, true);
-                                                                                File.Delete(FOLDERPATH + "\\" + fi1.Name);
-                                                                                list.Remove(FOLDERPATH + "\\" + fi1.Name);
+                                                                                    File.Copy(FOLDERPATH + "/" + fi1.Name, RejectedFilePath + "/" + fi1.Name, true);
+                                                                                File.Delete(FOLDERPATH + "/" + fi1.Name);
+                                                                                list.Remove(FOLDERPATH + "/" + fi1.Name);
                                                                             }
                                                                         }
                                                                         txtToDt.WriteToLogFile("MainForm_Load ", "Files Moved To Rejected Folder");
@@ -1263,11 +1263,11 @@ namespace FileInspection
                                                                         }
                                                                         else
                                                                         {
-                                                                            if (File.Exists(ReceivePath + "\\" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequenceDist[fileCount] + "." + FILEEXTENSION))
+                                                                            if (File.Exists(ReceivePath + "/" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequenceDist[fileCount] + "." + FILEEXTENSION))
                                                                             {
-                                                                                File.Copy(ReceivePath + "\\" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequenceDist[fileCount] + "." + FILEEXTENSION, MovedReceiveIncompleteSets + "\\" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequenceDist[fileCount] + "." + FILEEXTENSION, true);
-                                                                                File.Delete(ReceivePath + "\\" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequenceDist[fileCount] + "." + FILEEXTENSION);
-                                                                                list.Remove(ReceivePath + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequenceDist[fileCount] + ".txt");
+                                                                                File.Copy(ReceivePath + "/" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequenceDist[fileCount] + "." + FILEEXTENSION, MovedReceiveIncompleteSets + "/" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequenceDist[fileCount] + "." + FILEEXTENSION, true);
+                                                                                File.Delete(ReceivePath + "/" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequenceDist[fileCount] + "." + FILEEXTENSION);
+                                                                                list.Remove(ReceivePath + "/" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequenceDist[fileCount] + ".txt");
                                                                             }
                                                                         }
                                                                     }
@@ -1296,11 +1296,11 @@ namespace FileInspection
                                                                     }
                                                                     else
                                                                     {
-                                                                        if (File.Exists(ReceivePath + "\\" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequence[fileCount] + "." + FILEEXTENSION))
+                                                                        if (File.Exists(ReceivePath + "/" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequence[fileCount] + "." + FILEEXTENSION))
                                                                         {
-                                                                            File.Copy(ReceivePath + "\\" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequence[fileCount] + "." + FILEEXTENSION, MovedReceiveIncompleteSets + "\\" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequence[fileCount] + "." + FILEEXTENSION, true);
-                                                                            File.Delete(ReceivePath + "\\" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequence[fileCount] + "." + FILEEXTENSION);
-                                                                            list.Remove(ReceivePath + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequence[fileCount] + ".txt");
+                                                                            File.Copy(ReceivePath + "/" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequence[fileCount] + "." + FILEEXTENSION, MovedReceiveIncompleteSets + "/" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequence[fileCount] + "." + FILEEXTENSION, true);
+                                                                            File.Delete(ReceivePath + "/" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequence[fileCount] + "." + FILEEXTENSION);
+                                                                            list.Remove(ReceivePath + "/" + COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequence[fileCount] + ".txt");
                                                                         }
                                                                     }
                                                                 }
@@ -1330,17 +1330,17 @@ namespace FileInspection
 
                                     foreach (FileInfo fi in di.GetFileSystemInfos("*_CLOSINGSTOCK.txt"))
                                     {
-                                        if (File.Exists(ReceivePath + "\\" + fi.Name))
+                                        if (File.Exists(ReceivePath + "/" + fi.Name))
                                         {
-                                            File.Copy(ReceivePath + "\\" + fi.Name, MovedClosingStockFiles + "\\" + fi.Name, true);
-                                            File.Delete(ReceivePath + "\\" + fi.Name);
-                                            list.Remove(ReceivePath + "\\" + fi.Name);
+                                            File.Copy(ReceivePath + "/" + fi.Name, MovedClosingStockFiles + "/" + fi.Name, true);
+                                            File.Delete(ReceivePath + "/" + fi.Name);
+                                            list.Remove(ReceivePath + "/" + fi.Name);
                                         }
                                     }
 
                                     //REMOVING THE SCHEMA.INI FILE FOR THE NEXT RUN
-                                    File.Delete(ReceivePath + "\\schema.ini");
-                                    list.Remove(ReceivePath + "\\schema.ini");
+                                    File.Delete(ReceivePath + "/schema.ini");
+                                    list.Remove(ReceivePath + "/schema.ini");
                                     if (list.Count > 0)
                                     {
                                         MailErrorBody += "Following File Moved to MovedOtherFiles folder <br/> ";
@@ -1350,8 +1350,8 @@ namespace FileInspection
                                     {
                                         if (File.Exists(remainingFile))
                                         {
-                                            string remainingFileName = remainingFile.Substring(remainingFile.LastIndexOf("\\") + 1);
-                                            File.Copy(remainingFile, MovedOtherFiles + "\\" + remainingFileName, true);
+                                            string remainingFileName = remainingFile.Substring(remainingFile.LastIndexOf("/") + 1);
+                                            File.Copy(remainingFile, MovedOtherFiles + "/" + remainingFileName, true);
                                             File.Delete(remainingFile);
 
                                             MailErrorBody = MailErrorBody + remainingFileName + " <br/> ";
@@ -1369,8 +1369,8 @@ namespace FileInspection
                                         DirectoryInfo receiveDI = new DirectoryInfo(ReceivePath);
                                         int receiveNoOfFiles = receiveDI.GetFiles("*.txt").Length;
 
-                                        objProcessDML.AddEntryInMonitoringDatabase(strSQLiteConn, COMPANYALIAS, 0, IFIToolEXEPath + "\\Log\\", logFile, "Info", "No. of files in Receive " + receiveNoOfFiles, "0", 0, "FileInspection_IFI", "", "", System.Configuration.ConfigurationSettings.AppSettings["ProjectForAlert"].ToString());
-                                        objProcessDML.AddEntryInMonitoringDatabase(strSQLiteConn, COMPANYALIAS, 0, IFIToolEXEPath + "\\Log\\", logFile, "Info", "Ended", "0", 0, "FileInspection_IFI", "", "", System.Configuration.ConfigurationSettings.AppSettings["ProjectForAlert"].ToString());
+                                        objProcessDML.AddEntryInMonitoringDatabase(strSQLiteConn, COMPANYALIAS, 0, IFIToolEXEPath + "/Log/", logFile, "Info", "No. of files in Receive " + receiveNoOfFiles, "0", 0, "FileInspection_IFI", "", "", System.Configuration.ConfigurationSettings.AppSettings["ProjectForAlert"].ToString());
+                                        objProcessDML.AddEntryInMonitoringDatabase(strSQLiteConn, COMPANYALIAS, 0, IFIToolEXEPath + "/Log/", logFile, "Info", "Ended", "0", 0, "FileInspection_IFI", "", "", System.Configuration.ConfigurationSettings.AppSettings["ProjectForAlert"].ToString());
 
                                     }
                                 }
@@ -1622,7 +1622,7 @@ namespace FileInspection
                     DirectoryInfo receiveDI = new DirectoryInfo(ReceivePath);
                     int receiveNoOfFiles = receiveDI.GetFiles("*.txt").Length;
 
-                    objProcessDML.AddEntryInMonitoringDatabase(strSQLiteConn, COMPANYALIAS, 0, IFIToolEXEPath + "\\Log\\", logFile, "Info", "No. of files in Receive " + receiveNoOfFiles, "0", 0, "FileInspection_IFI", "", "", System.Configuration.ConfigurationSettings.AppSettings["ProjectForAlert"].ToString());
+                    objProcessDML.AddEntryInMonitoringDatabase(strSQLiteConn, COMPANYALIAS, 0, IFIToolEXEPath + "/Log/", logFile, "Info", "No. of files in Receive " + receiveNoOfFiles, "0", 0, "FileInspection_IFI", "", "", System.Configuration.ConfigurationSettings.AppSettings["ProjectForAlert"].ToString());
 
                 }
 

@@ -1,0 +1,19 @@
+#!/usr/bin/env bash
+# Starts FileInspection the way its scheduler does, on this machine: builds it when needed, starts the
+# stand-ins (stubs/), creates the work folders, loads the sample settings where none are yet, and runs
+# the exe under Xvfb. It reads Log/InspectionLog_<date>.txt beside the exe afterwards.
+set -e
+top=$(cd "$(dirname "$0")" && pwd)
+work=${FILEINSPECTION_WORK:-$top/work}
+bin=$top/src/bin/Debug/net48
+[ -f "$bin/FileInspection.exe" ] || dotnet build "$top/src" -nologo -v q
+mkdir -p "$work"/{receive,import,nonfwhc,inspected,periodrejecteddiff,periodrejectedold,receivefinal,mailer,rejected,template,inactive,incompletesets,closingstock,otherfiles,blankfiles,mailuploaded,backuptxt,verified,wholefile}
+
+bash "$top/stubs/sqlserver/start.sh"
+{ echo "SET @work='$work', @exe='$bin';"; cat "$top/db/settings.sql"; } |
+  mariadb --socket="${MARIADB_DATA:-$work/mariadb}/mysqld.sock" -uroot fileinspection
+[ -f "$bin/TORVOLOR_Settings.xml" ] || sed "s|@WORK@|$work|g" "$top/src/TORVOLOR_Settings.xml" > "$bin/TORVOLOR_Settings.xml"
+
+cd "$bin"
+xvfb-run -a mono FileInspection.exe
+tail -n 30 "$bin/Log/InspectionLog_$(date +%Y%m%d).txt"
