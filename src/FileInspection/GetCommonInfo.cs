@@ -417,10 +417,6 @@ namespace FileInspection {
             {
                 blnAddFile = validateBILLFileCSV(folderpath, sales, filename, dtCommon, strFileType);
             }
-            if (blnAddFile)
-            {
-                dtBILL = dt;
-            }
             return blnAddFile;
         }
 

@@ -330,6 +330,11 @@ namespace FileInspection
                 fs.Dispose();
             }
 
+            dtColumns.Columns.Clear();
+
+            dtColumns.Columns.Add("code");
+            dtColumns.Columns.Add("outstanding");
+            dtColumns.Columns.Add("outstandingasondate");
         }
         public void iniFileCreationIN(string dirName, string filenm)
         {
@@ -454,6 +459,20 @@ namespace FileInspection
                 fs.Close();
                 fs.Dispose();
             }
+
+            dtColumns.Columns.Clear();
+
+            dtColumns.Columns.Add("Vouchernumber");
+            dtColumns.Columns.Add("Voucherdate");
+            dtColumns.Columns.Add("vendorcode");
+            dtColumns.Columns.Add("productcode");
+            dtColumns.Columns.Add("salequantity");
+            dtColumns.Columns.Add("freequantity");
+            dtColumns.Columns.Add("chalannumber");
+            dtColumns.Columns.Add("expirydate");
+            dtColumns.Columns.Add("packing");
+            dtColumns.Columns.Add("prst");
+            dtColumns.Columns.Add("remarks");
         }
         public void iniFileCreationBILL(string dirName, string filenm)
         {
@@ -507,6 +526,18 @@ namespace FileInspection
                 fs.Close();
                 fs.Dispose();
             }
+
+            dtColumns.Columns.Clear();
+
+            dtColumns.Columns.Add("Vouchernumber");
+            dtColumns.Columns.Add("Voucherdate");
+            dtColumns.Columns.Add("invoiceAmount");
+            dtColumns.Columns.Add("paymentmode");
+            dtColumns.Columns.Add("paymentrefno");
+            dtColumns.Columns.Add("paymentdate");
+            dtColumns.Columns.Add("paymentamount");
+            dtColumns.Columns.Add("bankname");
+            dtColumns.Columns.Add("discountamount");
         }
         public void iniFileCreationDN(string dirName, string filenm)
         {

@@ -833,10 +833,10 @@ namespace FileInspection
                                                                         }
                                                                     }
                                                                 }
-                                                                if (dateRange.Length > 1)
+                                                                if (dateRangeIndex > 1)
                                                                 {
                                                                     bool dateRangeCheck = true;
-                                                                    for (int i = 0; i < dateRange.Length - 1; i++)
+                                                                    for (int i = 0; i < dateRangeIndex - 1; i++)
                                                                     {
                                                                         if (dateRange[i] != dateRange[i + 1])
                                                                         {
@@ -1195,10 +1195,10 @@ namespace FileInspection
                                                                         }
                                                                     }
                                                                 }
-                                                                if (dateRange.Length > 1)
+                                                                if (dateRangeIndex > 1)
                                                                 {
                                                                     bool dateRangeCheck = true;
-                                                                    for (int i = 0; i < dateRange.Length - 1; i++)
+                                                                    for (int i = 0; i < dateRangeIndex - 1; i++)
                                                                     {
                                                                         if (dateRange[i] != dateRange[i + 1])
                                                                         {
@@ -1328,7 +1328,7 @@ namespace FileInspection
                                     else
                                         txtToDt.WriteToAppLogFile("MainForm_Load SERVER side ", "Needs database connection string " + Environment.NewLine);
 
-                                    foreach (FileInfo fi in di.GetFileSystemInfos("*_CLOSINGSTOCK.txt"))
+                                    foreach (FileInfo fi in new DirectoryInfo(ReceivePath).GetFileSystemInfos("*_CLOSINGSTOCK.txt"))
                                     {
                                         if (File.Exists(ReceivePath + "/" + fi.Name))
                                         {
