@@ -133,7 +133,7 @@ namespace FileInspection
                         flagAllSettings = false;
                         strMissingSettings += "NONFWHCPATH, ";
                     }
-                    if (!Directory.Exists(ImportPath))
+                    if (!Directory.Exists(NONFWHCPATH))
                     {
                         flagAllFoldersExist = false;
                         strMissingFolders = strMissingFolders + "," + NONFWHCPATH;
@@ -395,7 +395,7 @@ namespace FileInspection
                         flagAllSettings = false;
                         strMissingSettings += "TemplateImportPath, ";
                     }
-                    if (!Directory.Exists(RejectedFilePath))
+                    if (!Directory.Exists(TemplateImportPath))
                     {
                         flagAllFoldersExist = false;
                         strMissingFolders = strMissingFolders + "," + TemplateImportPath;
@@ -411,7 +411,7 @@ namespace FileInspection
                         flagAllSettings = false;
                         strMissingSettings += "InactiveDistributorPath, ";
                     }
-                    if (!Directory.Exists(RejectedFilePath))
+                    if (!Directory.Exists(InactiveDistributorPath))
                     {
                         flagAllFoldersExist = false;
                         strMissingFolders = strMissingFolders + "," + InactiveDistributorPath;

@@ -1,0 +1,106 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace FileInspection.Tests
+{
+    public class RejectionTests
+    {
+        [Fact]
+        public void DateRangeMismatchRejectsTheWholeSet()
+        {
+            using (ProgramRun run = new ProgramRun())
+            {
+                run.Receive("receive", "D001");
+                string purchase = run.InWork("receive/TORVOLOR_D001_PURCHASE.txt");
+                File.WriteAllText(purchase, File.ReadAllText(purchase).Replace("\"30/Nov/2026\"", "\"29/Nov/2026\""));
+                string log = run.Start();
+                Assert.Contains("DATERANGE does not match in all files", log);
+                Assert.Equal(9, run.Files("rejected").Count(f => System.Text.RegularExpressions.Regex.IsMatch(f, @"^TORVOLOR_D001_[A-Z]+_\d{14}\.txt$")));
+                Assert.Empty(run.Files("receive"));
+                Assert.Empty(run.Files("verified"));
+                Assert.Contains("Sample Distributor: D001: DATERANGE does not match in all files", File.ReadAllText(ProgramRun.ConsolidatedLogFile));
+            }
+        }
+
+        [Fact]
+        public void IncompleteSetMovesToIncompleteSets()
+        {
+            using (ProgramRun run = new ProgramRun())
+            {
+                run.Receive("receive", "D001", "PRODUCT", "RETAILER", "SALE", "PURCHASE", "ADJUSTMENT", "OUTSTANDING", "BILL", "CLOSINGSTOCK");
+                run.Start();
+                Assert.Equal(8, run.Files("incompletesets").Length);
+                Assert.Empty(run.Files("receive"));
+                string consolidated = File.ReadAllText(ProgramRun.ConsolidatedLogFile);
+                Assert.Contains("Sample Distributor : D001 No. of Files does not match requirement of 9 files", consolidated);
+                Assert.DoesNotContain("MovedOtherFiles", consolidated);
+            }
+        }
+
+        [Fact]
+        public void InvalidFileGetsRejectedRow()
+        {
+            using (ProgramRun run = new ProgramRun())
+            {
+                run.Receive("receive", "D001");
+                string product = run.InWork("receive/TORVOLOR_D001_PRODUCT.txt");
+                File.WriteAllText(product, File.ReadAllText(product).Replace("\"Soap 100g\"", "\"\""));
+                string log = run.Start();
+                Assert.Contains("Required data in TORVOLOR_D001_PRODUCT.txt is blank at column=name : row= 1", log);
+                Assert.Equal("true", ProgramRun.Rows("select Rejected from FileWiseHashCode where FileType = 'PR'").Rows[0][0]);
+                Assert.Contains(run.Files("rejected"), f => System.Text.RegularExpressions.Regex.IsMatch(f, @"^TORVOLOR_D001_PRODUCT_\d{14}\.txt$"));
+            }
+        }
+
+        [Fact]
+        public void UnknownCodesAreListedAndPastTheLimitRefuseTheFile()
+        {
+            using (ProgramRun run = new ProgramRun())
+            {
+                run.Receive("receive", "D001");
+                string sale = run.InWork("receive/TORVOLOR_D001_SALE.txt");
+                File.WriteAllText(sale, File.ReadAllText(sale).Replace("\"R002\",\"P001\"", "\"R009\",\"P009\""));
+                run.Start();
+                string[] unknown = Directory.GetFiles(run.InWork("import/UNKNOWNCODES")).Select(Path.GetFileName).OrderBy(f => f).ToArray();
+                Assert.Equal(new[] { "D001_Sample Distributor_SALE_MissingItemCode.csv", "D001_Sample Distributor_SALE_MissingRetailerCode.csv" }, unknown);
+                Assert.Contains("INV2,05/Nov/2026,R009,P009,", File.ReadAllText(run.InWork("import/UNKNOWNCODES/" + unknown[0])));
+                Assert.Contains("1 ItemCode will internally get created", File.ReadAllText(ProgramRun.ConsolidatedLogFile));
+                Assert.Equal("false", ProgramRun.Rows("select Rejected from FileWiseHashCode where FileType = 'IN'").Rows[0][0]);
+            }
+            using (ProgramRun run = new ProgramRun())
+            {
+                run.Setting("PRUNKLimit", "0");
+                run.Receive("receive", "D001");
+                string sale = run.InWork("receive/TORVOLOR_D001_SALE.txt");
+                File.WriteAllText(sale, File.ReadAllText(sale).Replace("\"R002\",\"P001\"", "\"R002\",\"P009\""));
+                string log = run.Start();
+                Assert.Contains("1 Invoices with missing 1 ItemCode in Product file", log);
+                Assert.Equal("true", ProgramRun.Rows("select Rejected from FileWiseHashCode where FileType = 'IN'").Rows[0][0]);
+                Assert.Contains(run.Files("rejected"), f => f.StartsWith("TORVOLOR_D001_SALE_"));
+            }
+        }
+
+        [Fact]
+        public void LeftoverFilesMoveToTheirFolders()
+        {
+            using (ProgramRun run = new ProgramRun())
+            {
+                ProgramRun.Sql("insert into PDistributor (DistributorId, ERPCode, Distributor, IsActive) values ('000000000000002', 'D002', 'Closed Distributor', 'false')");
+                ProgramRun.Sql("insert into DistributorFileTypeSettings select '000000000000002', FileType, FileExtension, FileSequence, NamingConvension, NoOfFiles, DateFormat, DiffCutOffDate, IsDifferentialImport from DistributorFileTypeSettings");
+                run.Receive("receive", "D001");
+                run.Receive("receive", "D002", "PRODUCT", "SALE");
+                run.Receive("receive", "D009", "CLOSINGSTOCK");
+                File.WriteAllText(run.InWork("receive/TORVOLOR_D001_TEMPLATE1.txt"), "template");
+                File.WriteAllText(run.InWork("receive/notes.txt"), "notes");
+                run.Start();
+                Assert.Equal(new[] { "TORVOLOR_D002_PRODUCT.txt", "TORVOLOR_D002_SALE.txt" }, run.Files("inactive"));
+                Assert.Equal(new[] { "TORVOLOR_D001_TEMPLATE1.txt" }, run.Files("template"));
+                Assert.Equal(new[] { "TORVOLOR_D009_CLOSINGSTOCK.txt" }, run.Files("closingstock"));
+                Assert.Equal(new[] { "notes.txt" }, run.Files("otherfiles"));
+                Assert.Empty(run.Files("receive"));
+                Assert.Contains("Following File Moved to MovedOtherFiles folder" + System.Environment.NewLine + "notes.txt", File.ReadAllText(ProgramRun.ConsolidatedLogFile));
+            }
+        }
+    }
+}
