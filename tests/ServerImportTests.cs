@@ -49,5 +49,35 @@ namespace FileInspection.Tests
                 Assert.Equal(9, run.Files("wholefile").Length);
             }
         }
+
+        [Fact]
+        public void DistributorWithoutFileWiseHashCodeIsSplitFromNonFwhcFolder()
+        {
+            using (ProgramRun run = new ProgramRun())
+            {
+                run.Receive("nonfwhc", "D001");
+                string log = run.Start();
+                Assert.Contains("No files in RECEIVE Folder", log);
+                Assert.Contains("Sample Distributor : D001 Inspection Started", log);
+                Assert.Equal(30, run.Files("verified").Count(f => f.StartsWith("IN_1_202611")));
+                Assert.DoesNotContain(run.Files("nonfwhc"), f => f.StartsWith("TORVOLOR_"));
+                Assert.Equal(9, run.Files("wholefile").Length);
+                Assert.Equal("0", ProgramRun.Rows("select count(*) from FileWiseHashCode").Rows[0][0].ToString());
+            }
+        }
+
+        [Fact]
+        public void SetIsZippedForMailBeforeImport()
+        {
+            using (ProgramRun run = new ProgramRun())
+            {
+                run.Setting("IsCreateZipForMailData", "true");
+                run.Receive("receive", "D001");
+                run.Start();
+                using (System.IO.Compression.ZipArchive zip = System.IO.Compression.ZipFile.OpenRead(run.InWork("mailuploaded/D001.zip")))
+                    Assert.Equal(9, zip.Entries.Count(e => e.Name.StartsWith("TORVOLOR_D001_")));
+                Assert.Equal(9, run.Files("wholefile").Length);
+            }
+        }
     }
 }
