@@ -10,6 +10,7 @@ bin=$top/src/bin/Debug/net48
 mkdir -p "$work"/{receive,import,nonfwhc,inspected,periodrejecteddiff,periodrejectedold,receivefinal,mailer,rejected,template,inactive,incompletesets,closingstock,otherfiles,blankfiles,mailuploaded,backuptxt,verified,wholefile}
 
 bash "$top/stubs/sqlserver/start.sh"
+bash "$top/stubs/smtp/start.sh"
 { echo "SET @work='$work', @exe='$bin';"; cat "$top/db/settings.sql"; } |
   mariadb --socket="${MARIADB_DATA:-$work/mariadb}/mysqld.sock" -uroot fileinspection
 [ -f "$bin/TORVOLOR_Settings.xml" ] || sed "s|@WORK@|$work|g" "$top/src/TORVOLOR_Settings.xml" > "$bin/TORVOLOR_Settings.xml"

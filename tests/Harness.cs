@@ -34,9 +34,11 @@ namespace FileInspection.Tests
 
         public readonly string Work = Path.Combine(Path.GetTempPath(), "fileinspection-test-" + Guid.NewGuid().ToString("N"));
         readonly Dictionary<string, string> changedAppSettings = new Dictionary<string, string>();
+        readonly bool withDatabase;
 
         public ProgramRun(bool withDatabase = true)
         {
+            this.withDatabase = withDatabase;
             foreach (string folder in folders)
                 Directory.CreateDirectory(InWork(folder));
             File.WriteAllText(InWork("TORVOLOR_Settings.xml"), File.ReadAllText(Top + "/src/TORVOLOR_Settings.xml").Replace("@WORK@", Work));
@@ -44,15 +46,22 @@ namespace FileInspection.Tests
                 File.Delete(log);
             if (!withDatabase)
                 return;
+            EmptyTables();
             using (OdbcConnection conn = Open())
             {
-                foreach (string table in tables)
-                    new OdbcCommand("delete from " + table, conn).ExecuteNonQuery();
                 new OdbcCommand("set @work = '" + Work + "', @exe = '" + Work + "'", conn).ExecuteNonQuery();
                 foreach (string statement in File.ReadAllText(Top + "/db/settings.sql").Split(new[] { ";\n" }, StringSplitOptions.RemoveEmptyEntries))
                     if (statement.Trim().Length > 0)
                         new OdbcCommand(statement, conn).ExecuteNonQuery();
             }
+        }
+
+        /// <summary>Leaves the database as a new one, for the next run or the README's start command.</summary>
+        static void EmptyTables()
+        {
+            using (OdbcConnection conn = Open())
+                foreach (string table in tables)
+                    new OdbcCommand("delete from " + table, conn).ExecuteNonQuery();
         }
 
         public string InWork(string name) { return Work + "/" + name; }
@@ -127,6 +136,8 @@ namespace FileInspection.Tests
         {
             foreach (KeyValuePair<string, string> setting in changedAppSettings)
                 AppSetting(setting.Key, setting.Value);
+            if (withDatabase)
+                EmptyTables();
             Directory.Delete(Work, true);
         }
     }
