@@ -1384,6 +1384,9 @@ namespace FileInspection
                             {
 
                                 txtToDt.WriteToLogFile("Run At ", "CLIENT ");
+                                //Client machine has no FileWiseHashCode: files are split while imported
+                                isNonFWHCImportStart = true;
+                                IsDifferentialImport = true;
                                 //Reading Distributor XML
                                 enden.SetDecryptSchedular(distFilePath);
                                 dsDistXML.ReadXml(distFilePath);
@@ -1552,7 +1555,7 @@ namespace FileInspection
                             }
                         }
 
-                        if (conn.State == ConnectionState.Open)
+                        if (conn != null && conn.State == ConnectionState.Open)
                         {
                             conn.Close();
                         }
