@@ -25,6 +25,8 @@ else
   [ -f "$bin/TORVOLOR_Settings.xml" ] || sed "s|@WORK@|$work|g" "$top/src/TORVOLOR_Settings.xml" > "$bin/TORVOLOR_Settings.xml"
 fi
 
+# Mono's runtime under the program's name: RunningInstance finds a running copy by that name
+[ -x "$bin/FileInspection" ] || cp "$(readlink -f "$(command -v mono)")" "$bin/FileInspection"
 cd "$bin"
-xvfb-run -a mono FileInspection.exe
+xvfb-run -a ./FileInspection FileInspection.exe
 tail -n 30 "$bin/Log/InspectionLog_$(date +%Y%m%d).txt"
