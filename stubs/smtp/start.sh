@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Stand-in for the program's mail server: installs smtp-server (package-lock.json), makes a key and a
-# certificate for localhost, has Mono trust it (cert-sync --user), and starts server.js on 127.0.0.1.
+# certificate for localhost (a subject of its own, so that cert-sync keeps no older one in its place),
+# has Mono trust it (cert-sync --user), and starts server.js on 127.0.0.1.
 # Messages land in work/mail. Does nothing that is already done.
 set -e
 here=$(cd "$(dirname "$0")" && pwd)
@@ -12,7 +13,7 @@ mkdir -p "$MAIL_DIR" "$state"
 
 if ! (exec 3<>/dev/tcp/127.0.0.1/"$SMTP_PORT") 2>/dev/null; then
   if [ ! -f "$state/cert.pem" ]; then
-    openssl req -x509 -newkey rsa:2048 -nodes -days 365 -subj /CN=localhost \
+    openssl req -x509 -newkey rsa:2048 -nodes -days 365 -subj "/CN=localhost/O=SMTP stand-in $(date +%s%N)" \
       -addext subjectAltName=DNS:localhost,IP:127.0.0.1 -keyout "$state/key.pem" -out "$state/cert.pem" 2>/dev/null
   fi
   cert-sync --user "$state/cert.pem" >/dev/null
