@@ -119,6 +119,12 @@ namespace FileInspection.Tests
                 File.Copy(Top + "/tests/data/TORVOLOR_D001_" + type + ".txt", InWork(folder + "/TORVOLOR_" + erpCode + "_" + type + ".txt"));
         }
 
+        /// <summary>Replaces a text in a file of the run.</summary>
+        public void Edit(string name, string oldText, string newText)
+        {
+            File.WriteAllText(InWork(name), File.ReadAllText(InWork(name)).Replace(oldText, newText));
+        }
+
         public string[] Files(string folder)
         {
             return Directory.GetFiles(InWork(folder)).Select(f => System.IO.Path.GetFileName(f)).OrderBy(f => f).ToArray();

@@ -14,8 +14,7 @@ namespace FileInspection.Tests
             run.Xml("SENDMAILFLAG", "YES");
             run.Xml("SMTPPASSWORD", password);
             run.Receive("receive", "D001");
-            string purchase = run.InWork("receive/TORVOLOR_D001_PURCHASE.txt");
-            File.WriteAllText(purchase, File.ReadAllText(purchase).Replace("\"30/Nov/2026\"", "\"29/Nov/2026\""));
+            run.Edit("receive/TORVOLOR_D001_PURCHASE.txt", "\"30/Nov/2026\"", "\"29/Nov/2026\"");
             return run;
         }
 

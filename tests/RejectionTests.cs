@@ -12,8 +12,7 @@ namespace FileInspection.Tests
             using (ProgramRun run = new ProgramRun())
             {
                 run.Receive("receive", "D001");
-                string purchase = run.InWork("receive/TORVOLOR_D001_PURCHASE.txt");
-                File.WriteAllText(purchase, File.ReadAllText(purchase).Replace("\"30/Nov/2026\"", "\"29/Nov/2026\""));
+                run.Edit("receive/TORVOLOR_D001_PURCHASE.txt", "\"30/Nov/2026\"", "\"29/Nov/2026\"");
                 string log = run.Start();
                 Assert.Contains("DATERANGE does not match in all files", log);
                 Assert.Equal(9, run.Files("rejected").Count(f => System.Text.RegularExpressions.Regex.IsMatch(f, @"^TORVOLOR_D001_[A-Z]+_\d{14}\.txt$")));
@@ -44,8 +43,7 @@ namespace FileInspection.Tests
             using (ProgramRun run = new ProgramRun())
             {
                 run.Receive("receive", "D001");
-                string product = run.InWork("receive/TORVOLOR_D001_PRODUCT.txt");
-                File.WriteAllText(product, File.ReadAllText(product).Replace("\"Soap 100g\"", "\"\""));
+                run.Edit("receive/TORVOLOR_D001_PRODUCT.txt", "\"Soap 100g\"", "\"\"");
                 string log = run.Start();
                 Assert.Contains("Required data in TORVOLOR_D001_PRODUCT.txt is blank at column=name : row= 1", log);
                 Assert.Equal("true", ProgramRun.Rows("select Rejected from FileWiseHashCode where FileType = 'PR'").Rows[0][0]);
@@ -59,8 +57,7 @@ namespace FileInspection.Tests
             using (ProgramRun run = new ProgramRun())
             {
                 run.Receive("receive", "D001");
-                string sale = run.InWork("receive/TORVOLOR_D001_SALE.txt");
-                File.WriteAllText(sale, File.ReadAllText(sale).Replace("\"R002\",\"P001\"", "\"R009\",\"P009\""));
+                run.Edit("receive/TORVOLOR_D001_SALE.txt", "\"R002\",\"P001\"", "\"R009\",\"P009\"");
                 run.Start();
                 string[] unknown = Directory.GetFiles(run.InWork("import/UNKNOWNCODES")).Select(Path.GetFileName).OrderBy(f => f).ToArray();
                 Assert.Equal(new[] { "D001_Sample Distributor_SALE_MissingItemCode.csv", "D001_Sample Distributor_SALE_MissingRetailerCode.csv" }, unknown);
@@ -72,8 +69,7 @@ namespace FileInspection.Tests
             {
                 run.Setting("PRUNKLimit", "0");
                 run.Receive("receive", "D001");
-                string sale = run.InWork("receive/TORVOLOR_D001_SALE.txt");
-                File.WriteAllText(sale, File.ReadAllText(sale).Replace("\"R002\",\"P001\"", "\"R002\",\"P009\""));
+                run.Edit("receive/TORVOLOR_D001_SALE.txt", "\"R002\",\"P001\"", "\"R002\",\"P009\"");
                 string log = run.Start();
                 Assert.Contains("1 Invoices with missing 1 ItemCode in Product file", log);
                 Assert.Equal("true", ProgramRun.Rows("select Rejected from FileWiseHashCode where FileType = 'IN'").Rows[0][0]);
