@@ -4,7 +4,7 @@
 # the exe under Xvfb. It reads Log/InspectionLog_<date>.txt beside the exe afterwards.
 set -e
 top=$(cd "$(dirname "$0")" && pwd)
-work=${FILEINSPECTION_WORK:-$top/work}
+work=$top/work
 bin=$top/src/bin/Debug/net48
 [ -f "$bin/FileInspection.exe" ] || dotnet build "$top/src" -nologo -v q
 mkdir -p "$work"/{receive,import,nonfwhc,inspected,periodrejecteddiff,periodrejectedold,receivefinal,mailer,rejected,template,inactive,incompletesets,closingstock,otherfiles,blankfiles,mailuploaded,backuptxt,verified,wholefile}
