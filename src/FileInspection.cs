@@ -367,12 +367,12 @@ namespace FileInspection
             {
                 DateTime lastday = date.AddMonths(1).AddDays(-1);
 
-                if (!File.Exists(VERIFIEDFOLDERPATH+"/"+ filename + "_" + lastday.Date.ToString("dd/MM/yyyy") + ".txt"))
-                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + filename + "_" + lastday.Date.ToString("dd/MM/yyyy") + ".txt");
+                if (!File.Exists(VERIFIEDFOLDERPATH+"/"+ filename + "_" + lastday.Date.ToString("ddMMyyyy") + ".txt"))
+                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + filename + "_" + lastday.Date.ToString("ddMMyyyy") + ".txt");
                 else
                 {
-                    System.IO.File.Delete(VERIFIEDFOLDERPATH + "/" + filename + "_" + lastday.Date.ToString("dd/MM/yyyy") + ".txt");
-                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + filename + "_" + lastday.Date.ToString("dd/MM/yyyy") + ".txt");
+                    System.IO.File.Delete(VERIFIEDFOLDERPATH + "/" + filename + "_" + lastday.Date.ToString("ddMMyyyy") + ".txt");
+                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + filename + "_" + lastday.Date.ToString("ddMMyyyy") + ".txt");
                 }
                 streamWriter = new System.IO.StreamWriter(fs);
                 string whereclause = " voucherdate >= '" + date.Date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "' and  voucherdate <= '" + lastday.Date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "'";
@@ -397,12 +397,12 @@ namespace FileInspection
               
 
 
-                File.Move(VERIFIEDFOLDERPATH + "/" + filename + "_" + lastday.Date.ToString("dd/MM/yyyy") + ".txt", VERIFIEDFOLDERPATH + "/" + filename + "_" + lastday.Date.ToString("dd/MM/yyyy") + "_" + hash + ".txt");
+                File.Move(VERIFIEDFOLDERPATH + "/" + filename + "_" + lastday.Date.ToString("ddMMyyyy") + ".txt", VERIFIEDFOLDERPATH + "/" + filename + "_" + lastday.Date.ToString("ddMMyyyy") + "_" + hash + ".txt");
 
                 hashDIR = "";
 
                 strWriteLine = "";
-                sr1 = File.OpenText(VERIFIEDFOLDERPATH + "/" + filename + "_" + lastday.Date.ToString("dd/MM/yyyy") + "_" + hash + ".txt");
+                sr1 = File.OpenText(VERIFIEDFOLDERPATH + "/" + filename + "_" + lastday.Date.ToString("ddMMyyyy") + "_" + hash + ".txt");
 
                 while ((strWriteLine = sr1.ReadLine()) != null)
                 {

@@ -12,6 +12,9 @@ namespace FileInspection.Tests
             using (ProgramRun run = new ProgramRun())
             {
                 run.Setting("FIRSTSPLITIMP", "true");
+                // a distributor whose files are not CSV comes first and has nothing to split
+                ProgramRun.Sql("insert into PDistributor (DistributorId, ERPCode, Distributor, IsActive) values ('000000000000000', 'D000', 'Fixed Width Distributor', 'true')");
+                ProgramRun.Sql("insert into DistributorFileTypeSettings select '000000000000000', 2, FileExtension, 'SALE', NamingConvension, NoOfFiles, DateFormat, DiffCutOffDate, IsDifferentialImport from DistributorFileTypeSettings");
                 ProgramRun.Sql("insert into PItem values (1, 12, 0.5)");
                 ProgramRun.Sql("insert into PItemCompetition values (2, 6, 1)");
                 ProgramRun.Sql("insert into ItemLink values ('000000000000001', 'P001', 1, '1', 0, 0), ('000000000000001', 'C001', 2, '1', 0, 0)");

@@ -49,6 +49,38 @@ namespace FileInspection.Tests
                 Assert.Equal("true", ProgramRun.Rows("select Rejected from FileWiseHashCode where FileType = 'PR'").Rows[0][0]);
                 Assert.Contains(run.Files("rejected"), f => System.Text.RegularExpressions.Regex.IsMatch(f, @"^TORVOLOR_D001_PRODUCT_\d{14}\.txt$"));
             }
+            // a free quantity that is no number, where the settings do not declare the column NUMERIC
+            using (ProgramRun run = new ProgramRun())
+            {
+                run.Edit("TORVOLOR_Settings.xml", "<NAME>freequantity</NAME>\n    <WIDTH>10</WIDTH>\n    <DATATYPE>NUMERIC", "<NAME>freequantity</NAME>\n    <WIDTH>10</WIDTH>\n    <DATATYPE>TEXT");
+                run.Receive("receive", "D001");
+                run.Edit("receive/TORVOLOR_D001_SALE.txt", "\"5\",\"1\"", "\"5\",\"one\"");
+                string log = run.Start();
+                Assert.Contains("Sale or Free is not Numeric at row= 2", log);
+                Assert.Equal("true", ProgramRun.Rows("select Rejected from FileWiseHashCode where FileType = 'IN'").Rows[0][0]);
+            }
+            // settings that cannot be read: a column width that is no number
+            using (ProgramRun run = new ProgramRun())
+            {
+                run.Edit("TORVOLOR_Settings.xml", "<RETAILER>\n    <NAME>code</NAME>\n    <WIDTH>10<", "<RETAILER>\n    <NAME>code</NAME>\n    <WIDTH>ten<");
+                run.Receive("receive", "D001");
+                string log = run.Start();
+                Assert.Contains("validateADPRFileCSV Error", log);
+                Assert.DoesNotContain("Perfect RETAILER file", log);
+                Assert.Equal("true", ProgramRun.Rows("select Rejected from FileWiseHashCode where FileType = 'AD'").Rows[0][0]);
+            }
+            // a sales file of no rows whose DATERANGE is not in dd/MMM/yyyy, checked against the cut-off date
+            using (ProgramRun run = new ProgramRun())
+            {
+                run.Setting("ApplyCutOffDateDiffImport", "true");
+                run.Receive("receive", "D001");
+                File.WriteAllText(run.InWork("receive/TORVOLOR_D001_SALE.txt"), "\"DATERANGE\",\"01/Nov/2026\",\"30/Nov/2026\"\n");
+                foreach (string type in new[] { "SALE", "PURCHASE", "ADJUSTMENT" })
+                    run.Edit("receive/TORVOLOR_D001_" + type + ".txt", "\"01/Nov/2026\",\"30/Nov/2026\"", "\"01/11/2026\",\"30/11/2026\"");
+                string log = run.Start();
+                Assert.Contains("validateINDNOTFile Error", log);
+                Assert.Equal("true", ProgramRun.Rows("select Rejected from FileWiseHashCode where FileType = 'IN'").Rows[0][0]);
+            }
         }
 
         [Fact]

@@ -47,6 +47,13 @@ namespace FileInspection.Tests
                 Assert.Equal("9", ProgramRun.Rows("select count(*) from FileWiseHashCode").Rows[0][0].ToString());
                 Assert.False(Directory.Exists(run.InWork("verified")) && run.Files("verified").Length > 0);
                 Assert.Equal(9, run.Files("wholefile").Length);
+
+                // once more, with rows that leave Rejected or HasPostDatedData empty
+                ProgramRun.Sql("update FileWiseHashCode set Rejected = null where FileType = 'IN'");
+                ProgramRun.Sql("update FileWiseHashCode set WinAppImportTime = now(), HasPostDatedData = null where FileType = 'DN'");
+                run.Receive("receive", "D001");
+                string again = run.Start();
+                Assert.DoesNotContain("EntryInFileWiseHashCode Error", again);
             }
         }
 

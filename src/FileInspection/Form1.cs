@@ -148,7 +148,8 @@ namespace FileInspection
 
                         DataTable dtCustomer = new System.Data.DataTable("Customer");
 
-                        MyCommand.Fill(dtCustomer);
+                        if (FILETYPE == "CSV")
+                            MyCommand.Fill(dtCustomer);
 
                         if (dtrFiletypeMaster["FileType"].ToString().ToUpper() == "CSV")
                         {
@@ -264,7 +265,8 @@ namespace FileInspection
 
                         DataTable dtCustomer = new System.Data.DataTable("Customer");
 
-                        MyCommand.Fill(dtCustomer);
+                        if (FILETYPE == "CSV")
+                            MyCommand.Fill(dtCustomer);
 
                         if (dtrFiletypeMaster["FileType"].ToString().ToUpper() == "CSV")
                         {
@@ -376,7 +378,8 @@ namespace FileInspection
 
                         DataTable dtCustomer = new System.Data.DataTable("Customer");
 
-                        MyCommand.Fill(dtCustomer);
+                        if (FILETYPE == "CSV")
+                            MyCommand.Fill(dtCustomer);
 
                         if (dtrFiletypeMaster["FileType"].ToString().ToUpper() == "CSV")
                         {

@@ -175,6 +175,8 @@ namespace FileInspection {
                                         {
                                             txtToDt.WriteToLogFile("validate" + strFileType + "File ", "Sale or Free is not Numeric at row= " + Convert.ToString(j + 1));
                                             MailErrorBody = MailErrorBody + distName + " (" + strFileType + "): Sale or Free is not Numeric at row= " + Convert.ToString(j + 1) + " <br/> ";
+                                            blnAddFile = false;
+                                            break;
                                         }
                                         if (double.TryParse(dt.Rows[j]["salequantity"].ToString(), out qty))
                                         {
@@ -390,7 +392,7 @@ namespace FileInspection {
                         }
                         else
                         {
-                            blnAddFile = true;
+                            blnAddFile = false;
                             dtSALES = null;
                         }
                     }

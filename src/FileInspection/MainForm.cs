@@ -357,6 +357,8 @@ namespace FileInspection
            catch (Exception ex)
            {
                genericLogger.GenericError("" , "Error", "DaywiseTransactionCheck()", ex);
+               if (conn != null && conn.State == ConnectionState.Open)
+                   conn.Close();
            }
        }
 

@@ -1132,7 +1132,7 @@ namespace FileInspection
                 catch (Exception e)
                 {
                     WriteToLogFile("Error ReadCSVToTable : " + Selection, e.Message);
-                    dt = null;
+                    return null;
                 }
 
                 int iIndex = 0;
@@ -1259,7 +1259,7 @@ namespace FileInspection
                 catch (Exception e)
                 {
                     WriteToLogFile("Error ReadCSVToTable 1 " + Selection + " : ", e.Message);
-                    dt = null;
+                    return null;
                 }
 
                 if (Selection.StartsWith("IN") || (Selection.Contains("SALE")) || Selection.StartsWith("DN") || (Selection.Contains("PURCHASE")) || Selection.StartsWith("OT") || (Selection.Contains("ADJUSTMENT")))

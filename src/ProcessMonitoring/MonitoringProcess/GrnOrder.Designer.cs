@@ -386,7 +386,7 @@ namespace FileInspection
                                 var Rejected = cmd.ExecuteScalar();
 
 
-                                if (Rejected != null || Rejected != System.DBNull.Value)
+                                if (Rejected != null && Rejected != System.DBNull.Value)
                                 {
 
                                     if (bool.Parse(Rejected.ToString()) == true)
@@ -451,7 +451,7 @@ namespace FileInspection
                                 SetQueryParameters(cmd, distId, selection, filename, fileHashCode);
                                 var HasPostDatedData = cmd.ExecuteScalar();
 
-                                if (HasPostDatedData != null || HasPostDatedData != System.DBNull.Value)
+                                if (HasPostDatedData != null && HasPostDatedData != System.DBNull.Value)
                                 {
                                     if (bool.Parse(HasPostDatedData.ToString()) == true)
                                     {

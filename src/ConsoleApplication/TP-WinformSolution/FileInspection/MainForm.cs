@@ -477,6 +477,7 @@ namespace FileInspection
             catch (Exception ex)
             {
                 txtToDt.WriteToLogFile("validateADPRFileCSV Error ", ex.Message);
+                ret = false;
             }
             finally
             {
@@ -690,6 +691,7 @@ namespace FileInspection
             catch (Exception ex)
             {
                 txtToDt.WriteToLogFile("validateINDNOTFile Error ", ex.Message);
+                retVal = false;
             }
             finally
             {

@@ -1313,6 +1313,7 @@ namespace FileInspection
                                                 {
                                                     txtToDt.WriteToLogFile("MainForm_Load ", "Stopped as Importing Running " + Environment.NewLine);
                                                     Application.Exit();
+                                                    break;
                                                 }
                                             }
                                         }
