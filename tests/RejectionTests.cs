@@ -74,8 +74,8 @@ namespace FileInspection.Tests
             {
                 run.Setting("ApplyCutOffDateDiffImport", "true");
                 run.Receive("receive", "D001");
-                File.WriteAllText(run.InWork("receive/TORVOLOR_D001_SALE.txt"), "\"DATERANGE\",\"01/Nov/2026\",\"30/Nov/2026\"\n");
-                foreach (string type in new[] { "SALE", "PURCHASE", "ADJUSTMENT" })
+                File.WriteAllText(run.InWork("receive/TORVOLOR_D001_SALE.txt"), "\"DATERANGE\",\"01/11/2026\",\"30/11/2026\"\n");
+                foreach (string type in new[] { "PURCHASE", "ADJUSTMENT" })
                     run.Edit("receive/TORVOLOR_D001_" + type + ".txt", "\"01/Nov/2026\",\"30/Nov/2026\"", "\"01/11/2026\",\"30/11/2026\"");
                 string log = run.Start();
                 Assert.Contains("validateINDNOTFile Error", log);
