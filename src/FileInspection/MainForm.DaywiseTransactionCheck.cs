@@ -35,7 +35,6 @@ namespace FileInspection
            bool SpliteFileInfoEntryDQFlag = false;
            bool backupTxtFilePathDQ = false;
            bool copyFileDQFlag = false;
-           int i = 0;
            try
            {
                genericLogger.GenericError("DayWise Transaction check Started" , "Info", "DaywiseTransactionCheck()", null);

@@ -97,7 +97,7 @@ namespace FileInspection
         DataTable dtXMLBill;//to hold the contents from Dist.XML file(d:\FileInspection\Distributors\[dist]\dist.XML)
         DataTable dtXMLClosingStock;//to hold the contents from Dist.XML file(d:\FileInspection\Distributors\[dist]\dist.XML)
         DataTable dtXMLReturn;//to hold the contents from Dist.XML file(d:\FileInspection\Distributors\[dist]\dist.XML)
-        DataTable dtXMLCompanyPurcahse;
+        DataTable dtXMLCompanyPurchase;
 
         DataSet dsXML = new DataSet();//to create a dataset of whole XML
         DataSet dsDistXML = new DataSet();//to create a dataset of whole Dist.XML
@@ -107,7 +107,7 @@ namespace FileInspection
         
         string ConString = "";
       
-        string test_string = "\x1B" + "W";//initializing the NewPage character
+        string newPageCharacter = "\x1B" + "W";//initializing the NewPage character
 
         //If true audit log file is created or else (350 mb)
         bool firstSplitImport = false;
@@ -135,8 +135,8 @@ namespace FileInspection
         //used only when Flag  - IsAlertSystem is true;//field from ifi_fileinspectionsettings.
         string strIMPORTINGPROCESS = "";//>>FALSE - Direct importing >>TRUE - Staging importing
 
-        int intADUNKLimit = Convert.ToInt16(25);
-        int intPRUNKLimit = Convert.ToInt16(25);        
+        int intADUNKLimit = 25;
+        int intPRUNKLimit = 25;        
 
         DataTable dtPRODUCT;
         DataTable dtRETAILER;

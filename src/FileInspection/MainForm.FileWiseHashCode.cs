@@ -6,6 +6,8 @@ namespace FileInspection
     using System.IO;
     using System.Windows.Forms;
 
+    #endregion
+
     public partial class MainForm : System.Windows.Forms.Form
     {
         private void EntryInFileWiseHashCode(string distId, string filename, string selection, System.Data.DataTable dtData, bool flagValidFile)
@@ -26,7 +28,6 @@ namespace FileInspection
                         conn1.Open();
 
                 distId = distId.PadLeft(15, '0');
-                string DBHashCode = "";
                 string fileHashCode = "";
                 string fileSize = "";
                 string fileContents = "";
@@ -40,8 +41,6 @@ namespace FileInspection
                 {
                     fileContents = r.ReadToEnd();
                     _Detected = r.CurrentEncoding;
-
-                    DBHashCode = _Detected.WebName;
                 }
                 r.Close();
                 r.Dispose();
@@ -91,16 +90,8 @@ namespace FileInspection
                 }
                 else
                 {
-                    
-                    //Financial Year Entry
-                    DateTime FinYearStart = new DateTime();
-                    DateTime FinYearEnd = new DateTime();
 
-
-                    FinYearStart = DateTime.Today;
-                    FinYearEnd = DateTime.Today;
-
-               System.Data.Odbc.OdbcCommand cmdFinYear = new System.Data.Odbc.OdbcCommand();
+               System.Data.Odbc.OdbcCommand cmdFileWiseHashCode = new System.Data.Odbc.OdbcCommand();
                     
 
                 
@@ -135,7 +126,7 @@ namespace FileInspection
                             string maxDateStr= "''";
                             
                         
-                            if (fileContents.ToString() != "")
+                            if (fileContents != "")
                             {
                                 if (dtData !=null)
                                 {
@@ -175,8 +166,6 @@ namespace FileInspection
                                                 minDateStr = "'" + minSaleData.ToString(strCommonDateFormat) + "'";
                                                 maxDateStr = "'" + maxSaleData.ToString(strCommonDateFormat) + "'";
 
-                                                DateTime fromDate = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
-                                                DateTime toDate = fromDate.AddMonths(1).AddDays(-1);
                                                 string filter = "DateStrMonth = '" + DateTime.Today.Month.ToString().PadLeft(2, '0') + "/" + DateTime.Today.Year + "' ";
                                                 CM_DB = dtData.Compute("sum(SQty)", filter).ToString();
                                                 if (CM_DB != "")
@@ -223,20 +212,20 @@ namespace FileInspection
                                         + ",'false','false',null,null,'false',?,null,null,null)";
 
 
-                                        cmdFinYear.Connection = conn1;
-                                        cmdFinYear.CommandText = queryString1;
-                                        SetQueryParameters(cmdFinYear, filename, strHashCode, distId, selection, IsPostDatedData.ToString());
-                                        cmdFinYear.ExecuteNonQuery();
+                                        cmdFileWiseHashCode.Connection = conn1;
+                                        cmdFileWiseHashCode.CommandText = queryString1;
+                                        SetQueryParameters(cmdFileWiseHashCode, filename, strHashCode, distId, selection, IsPostDatedData.ToString());
+                                        cmdFileWiseHashCode.ExecuteNonQuery();
 
 
                                         queryString1 = "update FileWiseHashCode set  Approved='false' where  distributorid=? and FileType=?"
                                             + "  and filename=? and Hashcode = ? and WinAppImportTime is null";
 
 
-                                        cmdFinYear.Connection = conn1;
-                                        cmdFinYear.CommandText = queryString1;
-                                        SetQueryParameters(cmdFinYear, distId, selection, filename, fileHashCode);
-                                        cmdFinYear.ExecuteNonQuery();
+                                        cmdFileWiseHashCode.Connection = conn1;
+                                        cmdFileWiseHashCode.CommandText = queryString1;
+                                        SetQueryParameters(cmdFileWiseHashCode, distId, selection, filename, fileHashCode);
+                                        cmdFileWiseHashCode.ExecuteNonQuery();
                                     }
                                     else
                                     {
@@ -244,27 +233,27 @@ namespace FileInspection
                                          + ",'true','false',null,null,'false',?,null,null,null)";
 
 
-                                        cmdFinYear.Connection = conn1;
-                                        cmdFinYear.CommandText = queryString1;
-                                        SetQueryParameters(cmdFinYear, filename, strHashCode, distId, selection, IsPostDatedData.ToString());
-                                        cmdFinYear.ExecuteNonQuery();
+                                        cmdFileWiseHashCode.Connection = conn1;
+                                        cmdFileWiseHashCode.CommandText = queryString1;
+                                        SetQueryParameters(cmdFileWiseHashCode, filename, strHashCode, distId, selection, IsPostDatedData.ToString());
+                                        cmdFileWiseHashCode.ExecuteNonQuery();
 
 
                                         queryString1 = "update FileWiseHashCode set  Approved='false' where  distributorid=? and FileType=?"
                                             + "  and filename=? and Hashcode = ? and WinAppImportTime is null";
 
 
-                                        cmdFinYear.Connection = conn1;
-                                        cmdFinYear.CommandText = queryString1;
-                                        SetQueryParameters(cmdFinYear, distId, selection, filename, fileHashCode);
-                                        cmdFinYear.ExecuteNonQuery();
+                                        cmdFileWiseHashCode.Connection = conn1;
+                                        cmdFileWiseHashCode.CommandText = queryString1;
+                                        SetQueryParameters(cmdFileWiseHashCode, distId, selection, filename, fileHashCode);
+                                        cmdFileWiseHashCode.ExecuteNonQuery();
                                     }
 
                                     queryString1 = "exec [prUpdateFileImportApproval]  ?,?,?,?";
-                                    cmdFinYear.CommandText = queryString1;
-                                    SetQueryParameters(cmdFinYear, distId, selection, strHashCode, filename);
-                                    cmdFinYear.CommandTimeout = 0;
-                                    cmdFinYear.ExecuteNonQuery();
+                                    cmdFileWiseHashCode.CommandText = queryString1;
+                                    SetQueryParameters(cmdFileWiseHashCode, distId, selection, strHashCode, filename);
+                                    cmdFileWiseHashCode.CommandTimeout = 0;
+                                    cmdFileWiseHashCode.ExecuteNonQuery();
 
                                     string[] sizes = { "B", "KB", "MB", "GB", "TB", "PB", "EB", "ZB", "YB" };
 
@@ -293,10 +282,10 @@ namespace FileInspection
                                                + " and distributorid=? and FileType=? and Approved='true' and Rejected='false' and WinAppImportTime is null";
 
                                     }
-                                    cmdFinYear.Connection = conn1;
-                                    cmdFinYear.CommandText = queryMetaData;
-                                    SetQueryParameters(cmdFinYear, FileBytes.ToString() + sizes[order] + fileSize, filename, strHashCode, distId, selection);
-                                    cmdFinYear.ExecuteNonQuery();
+                                    cmdFileWiseHashCode.Connection = conn1;
+                                    cmdFileWiseHashCode.CommandText = queryMetaData;
+                                    SetQueryParameters(cmdFileWiseHashCode, FileBytes.ToString() + sizes[order] + fileSize, filename, strHashCode, distId, selection);
+                                    cmdFileWiseHashCode.ExecuteNonQuery();
 
                                     cmd = new System.Data.Odbc.OdbcCommand("SELECT top 1 HASHCODE FROM FileWiseHashCode WHERE FileName = ? and FileType=?"
                                         + " and CONVERT(varchar(10),lastimportdate,120) < CONVERT(varchar(10),getdate(),120) and WinAppImportTime is not null order by LastImportDate desc", conn1);
@@ -336,7 +325,7 @@ namespace FileInspection
                                                     if (selection == "RT")
                                                         splitFileDaywiseNewNaming(FOLDERPATH, filename, validName, dtXMLReturn, selection);
                                                     if (selection == "CP")
-                                                        splitFileDaywiseNewNaming(FOLDERPATH, filename, validName, dtXMLCompanyPurcahse, selection);
+                                                        splitFileDaywiseNewNaming(FOLDERPATH, filename, validName, dtXMLCompanyPurchase, selection);
                                                 }
 
                                             }
@@ -415,7 +404,7 @@ namespace FileInspection
 
                                         }
 
-                                        SetQueryParameters(cmdFinYear, IsPostDatedData.ToString(), filename, strHashCode, distId, selection);
+                                        SetQueryParameters(cmdFileWiseHashCode, IsPostDatedData.ToString(), filename, strHashCode, distId, selection);
 
                                     }
                                     else
@@ -433,12 +422,12 @@ namespace FileInspection
 
                                         }
 
-                                        SetQueryParameters(cmdFinYear, distId, selection, filename, fileHashCode);
+                                        SetQueryParameters(cmdFileWiseHashCode, distId, selection, filename, fileHashCode);
                                     }
 
-                                    cmdFinYear.Connection = conn1;
-                                    cmdFinYear.CommandText = queryString;
-                                    cmdFinYear.ExecuteNonQuery();
+                                    cmdFileWiseHashCode.Connection = conn1;
+                                    cmdFileWiseHashCode.CommandText = queryString;
+                                    cmdFileWiseHashCode.ExecuteNonQuery();
 
                                 }
                             }
@@ -474,10 +463,10 @@ namespace FileInspection
                                                     + " and Distributorid=? and FileType=? and WinAppImportTime is not null order by LastImportDate desc";
                                         }
 
-                                        cmdFinYear.Connection = conn1;
-                                        cmdFinYear.CommandText = queryString;
-                                        SetQueryParameters(cmdFinYear, IsPostDatedData.ToString(), filename, strHashCode, distId, selection);
-                                        cmdFinYear.ExecuteNonQuery();
+                                        cmdFileWiseHashCode.Connection = conn1;
+                                        cmdFileWiseHashCode.CommandText = queryString;
+                                        SetQueryParameters(cmdFileWiseHashCode, IsPostDatedData.ToString(), filename, strHashCode, distId, selection);
+                                        cmdFileWiseHashCode.ExecuteNonQuery();
 
                                     }
                                     else
@@ -501,10 +490,10 @@ namespace FileInspection
                                                     + " and Distributorid=? and FileType=? and WinAppImportTime is not null order by LastImportDate desc";
                                         }
 
-                                        cmdFinYear.Connection = conn1;
-                                        cmdFinYear.CommandText = queryString;
-                                        SetQueryParameters(cmdFinYear, IsPostDatedData.ToString(), filename, strHashCode, distId, selection);
-                                        cmdFinYear.ExecuteNonQuery();
+                                        cmdFileWiseHashCode.Connection = conn1;
+                                        cmdFileWiseHashCode.CommandText = queryString;
+                                        SetQueryParameters(cmdFileWiseHashCode, IsPostDatedData.ToString(), filename, strHashCode, distId, selection);
+                                        cmdFileWiseHashCode.ExecuteNonQuery();
                                     }
                                 }
                             }
@@ -582,5 +571,4 @@ namespace FileInspection
                 command.Parameters.AddWithValue("?", value);
         }
     }
-    #endregion
 }

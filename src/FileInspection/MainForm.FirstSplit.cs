@@ -36,7 +36,7 @@ namespace FileInspection
                 dtXMLBill = dsXML.Tables["BILL"];
                 dtXMLClosingStock = dsXML.Tables["CLOSINGSTOCK"];
                 dtXMLReturn = dsXML.Tables["RETURNS"];
-                dtXMLCompanyPurcahse = dsXML.Tables["COMPANYPURCHASE"];
+                dtXMLCompanyPurchase = dsXML.Tables["COMPANYPURCHASE"];
 
                 IMPORTAT = dtXML.Rows[0]["IMPORTAT"].ToString();
                 txtToDt.WriteToLogFile("IMPORTAT =  ", IMPORTAT);
@@ -64,18 +64,18 @@ namespace FileInspection
                 FileStream fs;
 
                 String toWrite = "", checkSumValue="", compareToWriteContent="";
-                String str3 = "";
-                string FileCreationSeq = "", str0 = "";
+                String filePrefix = "";
+                string FileCreationSeq = "", competitionQuery = "";
 
                 if (conn.State == ConnectionState.Closed)
                     conn.Open();
 
                 //To get the companyalias
-                OdbcCommand cmd10 = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'COMPANYALIAS'", conn);
-                object obj10 = cmd10.ExecuteScalar();
-                if (obj10 != null)
+                OdbcCommand cmdCompanyAlias = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'COMPANYALIAS'", conn);
+                object objCompanyAlias = cmdCompanyAlias.ExecuteScalar();
+                if (objCompanyAlias != null)
                 {
-                   if (obj10 != DBNull.Value) { COMPANYALIAS = obj10.ToString(); }
+                   if (objCompanyAlias != DBNull.Value) { COMPANYALIAS = objCompanyAlias.ToString(); }
                 }
 
                 string FileCreationSeq2 = "";
@@ -99,10 +99,10 @@ namespace FileInspection
 
                     if (dtrFiletypeMaster["FileSequence"].ToString().Contains("IN") || dtrFiletypeMaster["FileSequence"].ToString().Contains("SALE"))
                     {
-                        str3 = "IN";
+                        filePrefix = "IN";
 
                         txtToDt.WriteToLogFile("Files Creation Started " + dtrFiletypeMaster["ERPCODE"].ToString(),
-                       str3);
+                       filePrefix);
 
                         strSQLQuery = "case when UPCFromTextFile = 1 then (SaleQuantity*sales.txtBPC) / bpc " +
                                        " when UPCFromTextFile =0 then " +
@@ -134,8 +134,8 @@ namespace FileInspection
 
                             FileCreationSeq = "SELECT distinct replace(Vouchernumber,'''','``') as Vouchernumber,REPLACE(CONVERT(CHAR(15), voucherdate, 106),' ','/') as voucherdate,replace(customercode,'''','``') as vendorcode,replace(itemcode,'''','``') as productcode,cast(cast(" + strSQLQuery + " as numeric(18,4)) as varchar) as salequantity,cast(cast(" + FileCreationSeq2 + " as numeric(18,4)) as varchar) as freequantity,replace(chalannumber,'''','``') as chalannumber,REPLACE(CONVERT(CHAR(15), chalandate, 106),' ','/') as chalandate,cast(txtBPC as varchar) as packing,cast(PriceToStockiest as numeric(18,2)) as prst FROM sales, pitem,itemlink, Pdistributor where voucherdate>='" + MainMonthIndex.ToString("dd/MMM/yyyy") + "' and  voucherdate<='" + ToDateTime.ToString("dd/MMM/yyyy") + "' and sales.Distributorid=? and pitem.ItemId=itemlink.TargetId  and SALES.ItemId=itemlink.TargetId and sales.DistributorId=itemlink.distributorid and sales.ItemId= pitem.ItemId and sales.ItemCode=itemlink.Code and PDistributor.DistributorId=sales.DistributorId and itemlink.DistributorId=PDistributor.DistributorId  and itemlink.Status = '1'  ";
 
-                            str0 = FileCreationSeq.ToLower().Replace("sales", "CompetitionSales").Replace("pitem", "PItemCompetition");
-                            FileCreationSeq = FileCreationSeq + " union " + str0 + " order by voucherdate, vouchernumber, vendorcode, productcode, SaleQuantity ";
+                            competitionQuery = FileCreationSeq.ToLower().Replace("sales", "CompetitionSales").Replace("pitem", "PItemCompetition");
+                            FileCreationSeq = FileCreationSeq + " union " + competitionQuery + " order by voucherdate, vouchernumber, vendorcode, productcode, SaleQuantity ";
 
                         }
 
@@ -156,15 +156,15 @@ namespace FileInspection
                             foreach (DateTime day in EachDay(MainMonthIndex, ToDateTime))
                             {
 
-                                string strFileName = str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_*." + FILEEXTENSION;
+                                string strFileName = filePrefix + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_*." + FILEEXTENSION;
                                 FileInfo[] fInfo = di1.GetFiles(strFileName);
                                 
                                 if (fInfo.Length == 0)
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + filePrefix + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 else
                                 {
                                     File.Delete(VERIFIEDFOLDERPATH + "/" + fInfo[0].Name);
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + filePrefix + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 }
 
                                 streamWriter = new StreamWriter(fs);
@@ -190,8 +190,8 @@ namespace FileInspection
                                 checkSumValue = getMd5Hash(compareToWriteContent);
 
                                 {
-                                    File.Move(VERIFIEDFOLDERPATH + "/" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION,
-                                              VERIFIEDFOLDERPATH + "/" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_" + checkSumValue + "." + FILEEXTENSION);
+                                    File.Move(VERIFIEDFOLDERPATH + "/" + filePrefix + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION,
+                                              VERIFIEDFOLDERPATH + "/" + filePrefix + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_" + checkSumValue + "." + FILEEXTENSION);
                                 }
 
                                 compareToWriteContent = "";
@@ -218,10 +218,10 @@ namespace FileInspection
                     //Purchase file 
                     if (dtrFiletypeMaster["FileSequence"].ToString().Contains("DN") || dtrFiletypeMaster["FileSequence"].ToString().Contains("PURCHASE"))
                     {
-                        str3 = "DN";
+                        filePrefix = "DN";
 
                         txtToDt.WriteToLogFile("Files Creation Started " + dtrFiletypeMaster["ERPCODE"].ToString(),
-                        str3);
+                        filePrefix);
 
 
                         strSQLQuery = "case when UPCFromTextFile = 1 then (PurchaseQuantity*PURCHASES.txtBPC) / bpc " +
@@ -253,8 +253,8 @@ namespace FileInspection
                         {
 
                             FileCreationSeq = "SELECT distinct replace(Vouchernumber,'''','``') as Vouchernumber,REPLACE(CONVERT(CHAR(15), voucherdate, 106),' ','/') as voucherdate,replace(SupplierCode,'''','``') as vendorcode,replace(itemcode,'''','``') as productcode,cast(cast(" + strSQLQuery + " as numeric(18,4)) as varchar) as salequantity,cast(cast(" + FileCreationSeq2 + " as numeric(18,4)) as varchar) as freequantity,replace(billnumber,'''','``') as chalannumber,REPLACE(CONVERT(CHAR(15), billdate, 106),' ','/') as chalandate,cast(txtBPC as varchar) as packing,cast(PriceToStockiest as numeric(18,2)) as prst FROM PURCHASES, pitem,itemlink, Pdistributor where voucherdate>='" + MainMonthIndex.ToString("dd/MMM/yyyy") + "' and  voucherdate<='" + ToDateTime.ToString("dd/MMM/yyyy") + "' and PURCHASES.Distributorid=? and pitem.ItemId=itemlink.TargetId  and PURCHASES.ItemId=itemlink.TargetId and PURCHASES.DistributorId=itemlink.distributorid  and PURCHASES.ItemId= pitem.ItemId and PURCHASES.ItemCode=itemlink.Code and PDistributor.DistributorId=PURCHASES.DistributorId and itemlink.DistributorId=PDistributor.DistributorId  and itemlink.Status = '1' ";
-                            str0 = FileCreationSeq.ToLower().Replace("purchases", "CompetitionPURCHASES").Replace("pitem", "PItemCompetition");
-                            FileCreationSeq = FileCreationSeq + " union " + str0 + " order by voucherdate, vouchernumber, vendorcode, productcode, SaleQuantity ";
+                            competitionQuery = FileCreationSeq.ToLower().Replace("purchases", "CompetitionPURCHASES").Replace("pitem", "PItemCompetition");
+                            FileCreationSeq = FileCreationSeq + " union " + competitionQuery + " order by voucherdate, vouchernumber, vendorcode, productcode, SaleQuantity ";
                         }
 
                         OdbcDataAdapter MyCommand = new OdbcDataAdapter(FileCreationSeq, conn1);
@@ -272,15 +272,15 @@ namespace FileInspection
                         {
                             foreach (DateTime day in EachDay(MainMonthIndex, ToDateTime))
                             {
-                                string strFileName = str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_*." + FILEEXTENSION;
+                                string strFileName = filePrefix + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_*." + FILEEXTENSION;
                                 FileInfo[] fInfo = di1.GetFiles(strFileName);
 
                                 if (fInfo.Length == 0)
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + filePrefix + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 else
                                 {
                                     File.Delete(VERIFIEDFOLDERPATH + "/" + fInfo[0].Name);
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + filePrefix + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 }
 
                                 streamWriter = new StreamWriter(fs);
@@ -304,8 +304,8 @@ namespace FileInspection
                                 checkSumValue = getMd5Hash(compareToWriteContent);
 
                                {
-                                    File.Move(VERIFIEDFOLDERPATH + "/" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION,
-                                              VERIFIEDFOLDERPATH + "/" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_" + checkSumValue + "." + FILEEXTENSION);
+                                    File.Move(VERIFIEDFOLDERPATH + "/" + filePrefix + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION,
+                                              VERIFIEDFOLDERPATH + "/" + filePrefix + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_" + checkSumValue + "." + FILEEXTENSION);
                                 }
                                 compareToWriteContent = "";
                             }
@@ -330,10 +330,10 @@ namespace FileInspection
 
                     if (dtrFiletypeMaster["FileSequence"].ToString().Contains("OT") || dtrFiletypeMaster["FileSequence"].ToString().Contains("ADJUSTMENT"))
                     {
-                        str3 = "OT";
+                        filePrefix = "OT";
 
                         txtToDt.WriteToLogFile("Files Creation Started " + dtrFiletypeMaster["ERPCODE"].ToString(),
-                        str3);
+                        filePrefix);
 
 
                         strSQLQuery = "case when UPCFromTextFile = 1 then (SaleQuantity*OTHERTRANSACTION.txtBPC) / bpc " +
@@ -366,8 +366,8 @@ namespace FileInspection
 
                             FileCreationSeq = "SELECT distinct replace(Vouchernumber,'''','``') as Vouchernumber,REPLACE(CONVERT(CHAR(15), voucherdate, 106),' ','/') as voucherdate,replace(customercode,'''','``') as vendorcode,replace(itemcode,'''','``') as productcode,cast(cast(" + strSQLQuery + " as numeric(18,4)) as varchar) as salequantity,cast(cast("+ FileCreationSeq2 + " as numeric(18,4)) as varchar) as freequantity,replace(chalannumber,'''','``') as chalannumber,REPLACE(CONVERT(CHAR(15), chalandate, 106),' ','/') as  chalandate,cast(txtBPC as varchar) as packing,cast(PriceToStockiest as numeric(18,2)) as prst FROM OTHERTRANSACTION, pitem,itemlink, Pdistributor where voucherdate>='" + MainMonthIndex.ToString("dd/MMM/yyyy") + "' and  voucherdate<='" + ToDateTime.ToString("dd/MMM/yyyy") + "' and OTHERTRANSACTION.Distributorid=? and pitem.ItemId=itemlink.TargetId  and OTHERTRANSACTION.ItemId=itemlink.TargetId and OTHERTRANSACTION.DistributorId=itemlink.distributorid  and OTHERTRANSACTION.ItemId= pitem.ItemId and OTHERTRANSACTION.ItemCode=itemlink.Code and PDistributor.DistributorId=OTHERTRANSACTION.DistributorId and itemlink.DistributorId=PDistributor.DistributorId  and itemlink.Status = '1' ";
 
-                            str0 = FileCreationSeq.ToLower().Replace("othertransaction", "CompetitionOTHERTRANSACTION").Replace("pitem", "PItemCompetition");
-                            FileCreationSeq = FileCreationSeq + " union " + str0 + " order by voucherdate, vouchernumber, vendorcode, productcode, SaleQuantity ";
+                            competitionQuery = FileCreationSeq.ToLower().Replace("othertransaction", "CompetitionOTHERTRANSACTION").Replace("pitem", "PItemCompetition");
+                            FileCreationSeq = FileCreationSeq + " union " + competitionQuery + " order by voucherdate, vouchernumber, vendorcode, productcode, SaleQuantity ";
                         }
 
                         OdbcDataAdapter MyCommand = new OdbcDataAdapter(FileCreationSeq, conn1);
@@ -386,15 +386,15 @@ namespace FileInspection
                             foreach (DateTime day in EachDay(MainMonthIndex, ToDateTime))
                             {
 
-                                string strFileName = str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_*." + FILEEXTENSION;
+                                string strFileName = filePrefix + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_*." + FILEEXTENSION;
                                 FileInfo[] fInfo = di1.GetFiles(strFileName);
 
                                 if (fInfo.Length == 0)
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + filePrefix + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 else
                                 {
                                     File.Delete(VERIFIEDFOLDERPATH + "/" + fInfo[0].Name);
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "/" + filePrefix + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 }
 
                                 streamWriter = new StreamWriter(fs);
@@ -418,8 +418,8 @@ namespace FileInspection
                                 checkSumValue = getMd5Hash(compareToWriteContent);
 
                                {
-                                    File.Move(VERIFIEDFOLDERPATH + "/" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION,
-                                              VERIFIEDFOLDERPATH + "/" + str3 + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_" + checkSumValue + "." + FILEEXTENSION);
+                                    File.Move(VERIFIEDFOLDERPATH + "/" + filePrefix + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION,
+                                              VERIFIEDFOLDERPATH + "/" + filePrefix + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_" + checkSumValue + "." + FILEEXTENSION);
                                 }
                                 compareToWriteContent = "";
                             }

@@ -734,13 +734,13 @@ namespace FileInspection
                     {
                         foreach (FileInfo fileinfo in di.GetFileSystemInfos(COMPANYALIAS + "_" + DIST_ERPCODE + "*." + FILEEXTENSION))
                         {
-                            flagCOMDN = validateINOTDNFile(FOLDERPATH, PURCHASE, fileinfo.Name, dtXMLCompanyPurcahse, "CP");
+                            flagCOMDN = validateINOTDNFile(FOLDERPATH, PURCHASE, fileinfo.Name, dtXMLCompanyPurchase, "CP");
                             if (flagCOMDN == true)
                             {
                                 txtToDt.WriteToLogFile("MainForm_Load ", "Perfect COMPANY PURCHASE file");
                                 pcount++;
                                 if (SPLITFILEPERIOD == "DAY")
-                                    splitFileDaywiseNewNaming(FOLDERPATH, fileinfo.Name, validName, dtXMLCompanyPurcahse, "CP");
+                                    splitFileDaywiseNewNaming(FOLDERPATH, fileinfo.Name, validName, dtXMLCompanyPurchase, "CP");
                             }
                             File.Copy(FOLDERPATH + "/" + fileinfo.Name, WHOLEFILEFOLDERPATH + "/" + fileinfo.Name, true);
                             File.Delete(FOLDERPATH + "/" + fileinfo.Name);

@@ -1,4 +1,3 @@
-using FileInspection;
 using System;
 using System.IO;
 using System.Windows.Forms;
@@ -111,9 +110,7 @@ namespace FileInspection
 
                                 if (dr["vendorcode"].ToString().Contains("'"))
                                 {
-                                    string LN_BD_CD = dr["vendorcode"].ToString();
                                     dr["vendorcode"] = dr["vendorcode"].ToString().Replace("'", "``");
-                                    LN_BD_CD = dr["vendorcode"].ToString();
                                 }
 
                                 DateTime VoucherDateCheck;
@@ -233,8 +230,8 @@ namespace FileInspection
                         {
                             if (DIST_ERPCODE != strCMP_PRIMARYFILE)
                             {
-                                string StartDate = txtToDt.GetBlnakFileFromDate();
-                                string EndDate = txtToDt.GetBlnakFileToDate();
+                                string StartDate = txtToDt.GetBlankFileFromDate();
+                                string EndDate = txtToDt.GetBlankFileToDate();
 
                                 if (StartDate != "" && EndDate != "")
                                 {
@@ -377,9 +374,9 @@ namespace FileInspection
                 streamWriter = new System.IO.StreamWriter(fs);
                 string whereclause = " voucherdate >= '" + date.Date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "' and  voucherdate <= '" + lastday.Date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "'";
                 System.Data.DataTable dtAllFiltered = new DataView(dtAll, whereclause, "voucherdate", DataViewRowState.CurrentRows).ToTable();
-                DataRow[] g = dtAllFiltered.Select();
+                DataRow[] dataRows = dtAllFiltered.Select();
 
-                foreach (DataRow dr in g)
+                foreach (DataRow dr in dataRows)
                 {
                     for (int n = 0; n < dtCommon.Rows.Count; n++)
                     {
@@ -415,7 +412,6 @@ namespace FileInspection
 
         public void Zip(string sourcePath, string zipPath, string strPrefix)
         {
-            string zipName1 = strPrefix;
             try
             {
                 System.IO.DirectoryInfo DirInfo = new System.IO.DirectoryInfo(sourcePath);
@@ -431,7 +427,7 @@ namespace FileInspection
                             zip.AddFile(fi.FullName, "");
                         }
 
-                        zip.Save(zipPath + "/" + zipName1 + ".zip");
+                        zip.Save(zipPath + "/" + strPrefix + ".zip");
                     }
                 }
                 txtToDt.WriteToLogFile("Zip() ", "End");

@@ -567,7 +567,7 @@ namespace FileInspection
                             dtXMLBill = dsXML.Tables["BILL"];
                             dtXMLClosingStock = dsXML.Tables["CLOSINGSTOCK"];
                             dtXMLReturn = dsXML.Tables["RETURNS"];
-                            dtXMLCompanyPurcahse = dsXML.Tables["COMPANYPURCHASE"];
+                            dtXMLCompanyPurchase = dsXML.Tables["COMPANYPURCHASE"];
 
                             //Assigning Settings Values
                             IMPORTAT = dtXML.Rows[0]["IMPORTAT"].ToString();
@@ -1584,8 +1584,8 @@ namespace FileInspection
                             txtToDt.WriteToLogFile("MainForm_Load ", "Start Calling proc for Rejected Mail :");
 
                             string query = "SELECT count(*) FROM sys.objects WHERE object_id = OBJECT_ID(N'[dbo].[prInsertRejectedEntriesInFWHC]') AND type in (N'P')";
-                            OdbcCommand restoreSprocCmd = new OdbcCommand(query, conn1);
-                            int count = Convert.ToInt32(restoreSprocCmd.ExecuteScalar());
+                            OdbcCommand procExistsCmd = new OdbcCommand(query, conn1);
+                            int count = Convert.ToInt32(procExistsCmd.ExecuteScalar());
                             if (count > 0)
                             {
                                 try

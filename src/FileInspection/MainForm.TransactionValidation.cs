@@ -136,7 +136,7 @@ namespace FileInspection {
                                 string strRequired = dtCommon.Rows[i]["REQUIRED"].ToString();
                                 string strdata = dt.Rows[j][i].ToString().Trim();
 
-                                if (dt.Rows[j]["VOUCHERNUMBER"].ToString() == "" && (strdata == "" || strdata == test_string))
+                                if (dt.Rows[j]["VOUCHERNUMBER"].ToString() == "" && (strdata == "" || strdata == newPageCharacter))
                                 {
                                     if (strRequired.ToUpper() == "YES")
                                     {
@@ -477,7 +477,7 @@ namespace FileInspection {
                         string strRequired = dtCommon.Rows[i]["REQUIRED"].ToString();
                         string strdata = dt.Rows[j][i].ToString().Trim();
 
-                        if (dt.Rows[j]["VOUCHERNUMBER"].ToString() == "" && (strdata == "" || strdata == test_string))
+                        if (dt.Rows[j]["VOUCHERNUMBER"].ToString() == "" && (strdata == "" || strdata == newPageCharacter))
                         {
                             blnloop = false;
                             blnAddFile = false;

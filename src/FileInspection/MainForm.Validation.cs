@@ -17,7 +17,7 @@ namespace FileInspection
 	/// </summary>
 	public partial class MainForm : System.Windows.Forms.Form
 	{
-        #region Message initialization
+        #region File validation
        
         public bool validateAndCreateCSV(string selection)
         {
@@ -291,8 +291,6 @@ namespace FileInspection
             bool ret = true;
             try
             {
-                int width;
-                width = 0;
                 DataTable dtData = new DataTable();
                 if (FILETYPE.ToUpper() == "CSV")
                 {
@@ -385,10 +383,9 @@ namespace FileInspection
                             for (int j = 0; j < dtData.Rows.Count; j++)
                             {
                                 bool flag = true;
-                                string ss = dtCommon.Rows[i]["REQUIRED"].ToString();
                                 string dstaa = dtData.Rows[j][i].ToString().Trim();
 
-                                if (dtData.Rows[j]["CODE"].ToString() == "" && (dtData.Rows[j]["NAME"].ToString() == "" || dtData.Rows[j]["NAME"].ToString() == test_string))
+                                if (dtData.Rows[j]["CODE"].ToString() == "" && (dtData.Rows[j]["NAME"].ToString() == "" || dtData.Rows[j]["NAME"].ToString() == newPageCharacter))
                                 {
                                     flag = false;
                                     ret = false;
@@ -525,8 +522,6 @@ namespace FileInspection
             try
             {
                 DateTime FINMonth = DateTime.Parse(FINYEARMONTH);                                
-                int width;
-                width = 0;
                 DataTable dtData = new DataTable();
                 if (FILETYPE.ToUpper() == "CSV")
                 {
@@ -547,17 +542,15 @@ namespace FileInspection
                                 dtFilterSales.Columns.Add("DateStr", typeof(System.DateTime));
                                 foreach (DataRow row in dtFilterSales.Rows)
                                 {
-                                    DateTime dttest = new DateTime();
+                                    DateTime voucherDate = new DateTime();
 
-                                    dttest = DateTime.ParseExact(row["voucherdate"].ToString(), this.DISTDATEFORMAT, System.Globalization.CultureInfo.InvariantCulture);
-                                    row["DateStr"] = dttest;
+                                    voucherDate = DateTime.ParseExact(row["voucherdate"].ToString(), this.DISTDATEFORMAT, System.Globalization.CultureInfo.InvariantCulture);
+                                    row["DateStr"] = voucherDate;
                                     
 
                                     if (row["vendorcode"].ToString().Contains("'"))
                                     {
-                                        string str2 = row["vendorcode"].ToString();
                                         row["vendorcode"] = row["vendorcode"].ToString().Replace("'", "``");
-                                        str2 = row["vendorcode"].ToString();
                                     }
 
 
@@ -578,13 +571,13 @@ namespace FileInspection
                             string salesMinDate = "";
                             string salesMaxDate = "";
 
-                            DateTime Salesdttest;
+                            DateTime salesDate;
                             if (dtFilterSales.Rows.Count > 0)
                             {
-                                Salesdttest = Convert.ToDateTime(dtFilterSales.Compute("MIN(DateStr)", "").ToString());
-                                salesMinDate = Salesdttest.ToString(this.strCommonDateFormat);
-                                Salesdttest = Convert.ToDateTime(dtFilterSales.Compute("MAX(DateStr)", "").ToString());
-                                salesMaxDate = Salesdttest.ToString(this.strCommonDateFormat);
+                                salesDate = Convert.ToDateTime(dtFilterSales.Compute("MIN(DateStr)", "").ToString());
+                                salesMinDate = salesDate.ToString(this.strCommonDateFormat);
+                                salesDate = Convert.ToDateTime(dtFilterSales.Compute("MAX(DateStr)", "").ToString());
+                                salesMaxDate = salesDate.ToString(this.strCommonDateFormat);
 
 
                                 dtFilterSales.Columns.Remove("DateStr");

@@ -800,8 +800,6 @@ namespace FileInspection
                     }
                     conn.Close();
                 }
-                    string logFilePath = "";
-
                     if (workingDirectory != "")
                     {
                         if (!Directory.Exists(workingDirectory + "/Log"))
@@ -872,8 +870,6 @@ namespace FileInspection
                     }
                     conn.Close();
                 }
-                string logFilePath = "";
-
                 if (workingDirectory != "") {
                     if (!Directory.Exists(workingDirectory + "/Log")) {
                         System.IO.Directory.CreateDirectory(workingDirectory + "/Log");
@@ -915,7 +911,6 @@ namespace FileInspection
             {
                 workingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
-                string logFilePath = "";
                
                     if (!Directory.Exists(workingDirectory + "/Log"))
                     {
@@ -1113,7 +1108,7 @@ namespace FileInspection
                                     strFileToDate = strData.Substring(strData.IndexOf(",") + 2, 11);
                                 }
                             }
-                            catch (Exception eRow)
+                            catch (Exception)
                             {
                                 WriteToLogFile("Error in file ", Selection + " at Line " + inputLine);
                             }
@@ -1314,11 +1309,11 @@ namespace FileInspection
             return dt;
         }
 
-        public string GetBlnakFileFromDate()
+        public string GetBlankFileFromDate()
         {
             return _strFileFromDate;
         }
-        public string GetBlnakFileToDate()
+        public string GetBlankFileToDate()
         {
             return _strFileToDate;
         }
