@@ -253,7 +253,6 @@ namespace FileInspection
                     if (reportTitle == "")
                         reportTitle = "Error Report";
 
-                    TestMailImport objTestMailImport = new TestMailImport();
                     CLImport.ImportXmlData.PenddingXml objPenddingXml = new CLImport.ImportXmlData.PenddingXml();
                     CLImport.ImportXmlData objImportXmlData = new CLImport.ImportXmlData();
 
