@@ -721,7 +721,6 @@ namespace FileInspection
 
                         foreach (FileInfo fi in di.GetFileSystemInfos(COMPANYALIAS + "_" + DIST_ERPCODE + "_*." + FILEEXTENSION))
                         {
-                            string validfile = fi.FullName;
                             if (pcount.ToString() == TOTALFILES)
                             {
                                 File.Copy(FOLDERPATH + "/" + fi.Name, WHOLEFILEFOLDERPATH + "/" + fi.Name, true);

@@ -65,7 +65,6 @@ namespace FileInspection
                     for (int r1 = 0; r1 < dt.Rows.Count; r1++)
                     {
                         bool ContinueToNext = true;
-                        string dataval = dt.Rows[r1][c].ToString().Trim();
                         if (dt.Rows[r1]["CODE"].ToString() == "")
                         {
                             ContinueToNext = false;

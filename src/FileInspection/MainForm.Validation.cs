@@ -383,7 +383,6 @@ namespace FileInspection
                             for (int j = 0; j < dtData.Rows.Count; j++)
                             {
                                 bool flag = true;
-                                string dstaa = dtData.Rows[j][i].ToString().Trim();
 
                                 if (dtData.Rows[j]["CODE"].ToString() == "" && (dtData.Rows[j]["NAME"].ToString() == "" || dtData.Rows[j]["NAME"].ToString() == newPageCharacter))
                                 {
