@@ -7,7 +7,6 @@ using System.Drawing;
 
 using System.Data;
 using System.Data.SqlClient;
-using static FileInspection.TextToDataTable;
 
 using System.Collections.Generic;
 using System.Linq;
