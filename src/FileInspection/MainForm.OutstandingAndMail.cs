@@ -171,18 +171,12 @@ namespace FileInspection
 
         public bool sendMail(string emailId, string fullFilePath, string reportTitle, string body)
         {
-            string SMTPUSERID = "";
-            string SMTPPWD = "";
-
             try
             {
                 if (body != "")
                 {
                     if (reportTitle == "")
                         reportTitle = "Error Report";
-                    SMTPUSERID = this.SMTPUSERID;
-                    SMTPPWD = this.SMTPPWD;
-
                     txtToDt.WriteToLogFile("LOG File Mail Body - ", body);
                     if ((SMTPUSERID != "") && (SMTPPWD != ""))
                     {
@@ -198,7 +192,7 @@ namespace FileInspection
                         }
                         else
                             mailMessageObj.To.Add(new MailAddress(emailId, "")); 
-                        mailMessageObj.From = new MailAddress(this.SMTPUSERID, "");
+                        mailMessageObj.From = new MailAddress(SMTPUSERID, "");
                         mailMessageObj.Subject = reportTitle;
                         mailMessageObj.Body = body;
                         mailMessageObj.IsBodyHtml = true; //True her, we r sending HTML file with body
