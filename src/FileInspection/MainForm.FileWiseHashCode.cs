@@ -90,7 +90,6 @@ namespace FileInspection
                 }
                 else
                 {
-
                System.Data.Odbc.OdbcCommand cmdFileWiseHashCode = new System.Data.Odbc.OdbcCommand();
                     
 
