@@ -47,6 +47,7 @@ namespace FileInspection.Tests
                 File.WriteAllText(run.InWork("verified/DN_1_20261103_bbbb.txt"), "day file");
                 File.WriteAllText(run.InWork("verified/OT_1_20261104_cccc.txt"), "day file");
                 File.WriteAllText(run.InWork("backuptxt/OT_1_20261104_dddd.txt"), "stale backup");
+                File.WriteAllText(run.InWork("verified/notes.txt"), "a file of no day");
                 ProgramRun.Sql("insert into Sales values ('000000000000001', 'INV1', '2026-11-02', 'R001', 'P001', 1, 10, 0, 'CH1', '2026-11-02', 12, 100.5)");
                 ProgramRun.Sql("insert into Purchases values ('000000000000001', 'PUR1', '2026-11-03', 'S001', 'P001', 1, 100, 0, 'BL1', '2026-11-03', 12, 900)");
                 ProgramRun.Sql("insert into SPLITFILEINFO values ('000000000000001', 'DN', '2026-11-03', 'bbbb', 'false', 'false', 'false', 'true')");
@@ -65,6 +66,7 @@ namespace FileInspection.Tests
                 // 1E: a backup file of a day without transactions or split file info is removed
                 Assert.Contains("Case 1E", log);
                 Assert.False(File.Exists(run.InWork("backuptxt/OT_1_20261104_dddd.txt")));
+                Assert.Contains("DayWise Transaction check Ended", log);
             }
         }
 

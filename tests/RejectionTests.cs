@@ -59,6 +59,14 @@ namespace FileInspection.Tests
                 Assert.Contains("Sale or Free is not Numeric at row= 2", log);
                 Assert.Equal("true", ProgramRun.Rows("select Rejected from FileWiseHashCode where FileType = 'IN'").Rows[0][0]);
             }
+            // a sale of no amount
+            using (ProgramRun run = new ProgramRun())
+            {
+                run.Receive("receive", "D001");
+                run.Edit("receive/TORVOLOR_D001_SALE.txt", "\"12\",\"100.00\"", "\"12\",\"\"");
+                string log = run.Start();
+                Assert.Contains("Invalid Number in TORVOLOR_D001_SALE.txt is at column=prst : row= 1", log);
+            }
             // settings that cannot be read: a column width that is no number
             using (ProgramRun run = new ProgramRun())
             {

@@ -58,6 +58,19 @@ namespace FileInspection.Tests
         }
 
         [Fact]
+        public void LongCompanyAliasIsInspected()
+        {
+            using (ProgramRun run = new ProgramRun())
+            {
+                run.Setting("COMPANYALIAS", "TORVOLORPH");
+                foreach (string file in Directory.GetFiles(ProgramRun.Top + "/tests/data"))
+                    File.Copy(file, run.InWork("receive/" + Path.GetFileName(file).Replace("TORVOLOR_", "TORVOLORPH_")));
+                run.Start();
+                Assert.Equal(9, run.Files("wholefile").Length);
+            }
+        }
+
+        [Fact]
         public void DistributorWithoutFileWiseHashCodeIsSplitFromNonFwhcFolder()
         {
             using (ProgramRun run = new ProgramRun())

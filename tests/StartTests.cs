@@ -36,6 +36,14 @@ namespace FileInspection.Tests
                 Assert.Contains("Settings does not Exist :MovedOtherFiles, ", log);
                 Assert.DoesNotContain("Inspection Started", log);
             }
+            // a database that cannot be reached: the log still records each line
+            using (ProgramRun run = new ProgramRun())
+            {
+                run.AppSetting("ConnectionString", System.Configuration.ConfigurationManager.AppSettings["ConnectionString"].Replace("Port=11433", "Port=1"));
+                string log = run.Start();
+                Assert.Contains("MainForm_Load  ### Started 0", log);
+                Assert.DoesNotContain("Inspection Started", log);
+            }
         }
     }
 }

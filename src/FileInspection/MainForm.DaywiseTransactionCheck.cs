@@ -72,7 +72,7 @@ namespace FileInspection
                    foreach (FileInfo file in filesRecPathFinalPath)
                    {
 
-                       if (file.Name.ToString().ToUpper() != "SCHEMA.INI")
+                       if (file.Name.ToString().ToUpper() != "SCHEMA.INI" && file.Name.Split('_').Length > 3)
                        {
                            recordFlag = false;
                            folderFileFlag = false;

@@ -78,7 +78,7 @@ namespace FileInspection
 
                     if (POSTFIXTIMESTAMP.ToUpper() == "YES")
                     {
-                        string filenewname = filename.Substring(0, filename.IndexOf('.')) + "_" + DateTime.Now.ToString("yyyyMMddhhmmss") + "." + FILEEXTENSION;
+                        string filenewname = filename.Substring(0, filename.IndexOf('.')) + "_" + DateTime.Now.ToString("yyyyMMddHHmmss") + "." + FILEEXTENSION;
                         File.Copy(FOLDERPATH + "/" + filename, RejectedFilePath + "/" + filenewname, true);
                     }
                     else
@@ -269,21 +269,21 @@ namespace FileInspection
                                     string queryMetaData = "";
                                     if (IsApprovalRequired)
                                     {
-                                        queryMetaData = "update FileWiseHashCode set fileSize=?, LM_FileSale= " + LM_FileSale
-                                                + ", CM_FileSale= " + CM_FileSale + " where filename=? and hashcode=?"
+                                        queryMetaData = "update FileWiseHashCode set fileSize=?, LM_FileSale=?, CM_FileSale=?"
+                                                + " where filename=? and hashcode=?"
                                                 + " and distributorid=? and FileType=? and Approved='false' and Rejected='false' and WinAppImportTime is null";
 
                                     }
                                     else
                                     {
-                                        queryMetaData = "update FileWiseHashCode set fileSize=?, LM_FileSale= " + LM_FileSale
-                                               + ", CM_FileSale= " + CM_FileSale + " where filename=? and hashcode=?"
+                                        queryMetaData = "update FileWiseHashCode set fileSize=?, LM_FileSale=?, CM_FileSale=?"
+                                               + " where filename=? and hashcode=?"
                                                + " and distributorid=? and FileType=? and Approved='true' and Rejected='false' and WinAppImportTime is null";
 
                                     }
                                     cmdFileWiseHashCode.Connection = conn1;
                                     cmdFileWiseHashCode.CommandText = queryMetaData;
-                                    SetQueryParameters(cmdFileWiseHashCode, FileBytes.ToString() + sizes[order] + fileSize, filename, strHashCode, distId, selection);
+                                    SetQueryParameters(cmdFileWiseHashCode, FileBytes.ToString() + sizes[order] + fileSize, LM_FileSale, CM_FileSale, filename, strHashCode, distId, selection);
                                     cmdFileWiseHashCode.ExecuteNonQuery();
 
                                     cmd = new System.Data.Odbc.OdbcCommand("SELECT top 1 HASHCODE FROM FileWiseHashCode WHERE FileName = ? and FileType=?"

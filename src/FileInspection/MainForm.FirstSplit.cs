@@ -245,7 +245,7 @@ namespace FileInspection
                                        " end " ;
                                       
 
-                        if (conn.State == ConnectionState.Closed)
+                        if (conn1.State == ConnectionState.Closed)
                             conn1.Open();
                        
 
@@ -356,7 +356,7 @@ namespace FileInspection
                                        "	 end " +
                                        " end " ;
 
-                        if (conn.State == ConnectionState.Closed)
+                        if (conn1.State == ConnectionState.Closed)
                             conn1.Open();
 
                        

@@ -128,6 +128,7 @@ namespace FileInspection
                                                 else if (DataFlagOT)
                                                 {
                                                     txtToDt.WriteToLogFile("MainForm_Load ", "Perfect RETAILER file");
+                                                    pcount++;
 
                                                     if (!IsApprovalRequired)
                                                     {
@@ -438,6 +439,7 @@ namespace FileInspection
                                                             else
                                                             {
                                                                 DataFlagOT = true;
+                                                                break;
                                                             }
                                                         }
 

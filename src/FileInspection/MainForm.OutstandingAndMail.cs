@@ -216,6 +216,12 @@ namespace FileInspection
                         catch (Exception mailCatch)
                         {
                             txtToDt.WriteToLogFile(mailCatch.ToString(), emailId + " at " + DateTime.Now);
+                            return false;
+                        }
+                        finally
+                        {
+                            mailMessageObj.Dispose();
+                            smtp.Dispose();
                         }
                     }
                     else
@@ -249,7 +255,7 @@ namespace FileInspection
                     CLImport.ImportXmlData.PenddingXml objPenddingXml = new CLImport.ImportXmlData.PenddingXml();
                     CLImport.ImportXmlData objImportXmlData = new CLImport.ImportXmlData();
 
-                    objPenddingXml.ID = (DateTime.Now).ToString(); // to have unique id for each mail
+                    objPenddingXml.ID = Guid.NewGuid().ToString(); // to have unique id for each mail
                     objPenddingXml.ScheduledDateTime = (DateTime.Now).ToString();
                     objPenddingXml.MailForm = SMTPUSERID;
                     objPenddingXml.MailTo = emailId;

@@ -303,6 +303,8 @@ namespace FileInspection
             catch (Exception ex)
             {
                 txtToDt.WriteToLogFile("splitFileDaywiseNewNaming ", ex.Message);
+                if (streamWriter != null)
+                    streamWriter.Close();
             }
             finally
             {
@@ -404,6 +406,7 @@ namespace FileInspection
                 {
                     hashDIR = hashDIR + strWriteLine;
                 }
+                sr1.Close();
                 hash = getMd5Hash(hashDIR);
                 hashDIR = "";
             }

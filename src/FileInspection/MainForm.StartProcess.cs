@@ -600,7 +600,7 @@ namespace FileInspection
                             fileName = "";
                             foreach (FileInfo fi in di.GetFileSystemInfos(COMPANYALIAS + "_*_*.*"))
                             {
-                                ERPCODE = fi.Name.Substring(fi.Name.IndexOf('_') + 1, fi.Name.LastIndexOf('_'));
+                                ERPCODE = fi.Name.Substring(fi.Name.IndexOf('_') + 1);
                                 ERPCODE = "[" + ERPCODE.Substring(0, ERPCODE.LastIndexOf('_')).Replace("'", "''") + "]";
                                 if (!fileName.Contains(ERPCODE))
                                 {
@@ -862,7 +862,7 @@ namespace FileInspection
                                                                             {
                                                                                 if (POSTFIXTIMESTAMP.ToUpper() == "YES")
                                                                                 {
-                                                                                    string uniqname = fi1.Name.Substring(0, fi1.Name.IndexOf('.')) + "_" + DateTime.Now.ToString("yyyyMMddhhmmss") + "." + FILEEXTENSION;
+                                                                                    string uniqname = fi1.Name.Substring(0, fi1.Name.IndexOf('.')) + "_" + DateTime.Now.ToString("yyyyMMddHHmmss") + "." + FILEEXTENSION;
                                                                                     File.Copy(FOLDERPATH + "/" + fi1.Name, RejectedFilePath + "/" + uniqname, true);
 
                                                                                 }
@@ -1222,7 +1222,7 @@ namespace FileInspection
                                                                             {
                                                                                 if (POSTFIXTIMESTAMP.ToUpper() == "YES")
                                                                                 {
-                                                                                    string uniqname = fi1.Name.Substring(0, fi1.Name.IndexOf('.')) + "_" + DateTime.Now.ToString("yyyyMMddhhmmss") + "." + FILEEXTENSION;
+                                                                                    string uniqname = fi1.Name.Substring(0, fi1.Name.IndexOf('.')) + "_" + DateTime.Now.ToString("yyyyMMddHHmmss") + "." + FILEEXTENSION;
                                                                                     File.Copy(FOLDERPATH + "/" + fi1.Name, RejectedFilePath + "/" + uniqname, true);
                                                                                 }
                                                                                 else

@@ -178,10 +178,10 @@ namespace FileInspection {
                                             blnAddFile = false;
                                             break;
                                         }
-                                        if (double.TryParse(dt.Rows[j]["salequantity"].ToString(), out qty))
+                                        double amount;
+                                        if (double.TryParse(dt.Rows[j]["salequantity"].ToString(), out qty) && double.TryParse(dt.Rows[j]["prst"].ToString(), out amount))
                                         {
                                             double saleqty = double.Parse(dt.Rows[j]["salequantity"].ToString());
-                                            double amount = double.Parse(dt.Rows[j]["prst"].ToString());
                                             if (saleqty < 0 && amount > 0)
                                             {
                                                 txtToDt.WriteToLogFile("validate" + strFileType + "File ", "When Qty < 0, Amount must be < 0 at row= " + Convert.ToString(j + 1));

@@ -786,19 +786,28 @@ namespace FileInspection
 
                 string strConn = "";
                 string strEXEPath = "";
-                strConn = System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"].ToString();
-                if (strConn != "")
+                try
                 {
-                    OdbcConnection conn = new OdbcConnection(strConn);
-                    conn.Open();
-
-                    OdbcCommand objCommand = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'IFIToolEXEPath'", conn);
-                    Object objRespnse = objCommand.ExecuteScalar();
-                    if (objRespnse != null && objRespnse != DBNull.Value)
+                    strConn = System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"].ToString();
+                    if (strConn != "")
                     {
-                        strEXEPath = objRespnse.ToString();
+                        using (OdbcConnection conn = new OdbcConnection(strConn))
+                        {
+                            conn.Open();
+
+                            OdbcCommand objCommand = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'IFIToolEXEPath'", conn);
+                            Object objRespnse = objCommand.ExecuteScalar();
+                            if (objRespnse != null && objRespnse != DBNull.Value)
+                            {
+                                strEXEPath = objRespnse.ToString();
+                            }
+                            conn.Close();
+                        }
                     }
-                    conn.Close();
+                }
+                catch (Exception ex)
+                {
+                    WriteToAppLogFile("inside WriteToLogFile exception ", ex.Message);
                 }
                     if (workingDirectory != "")
                     {
@@ -1226,6 +1235,8 @@ namespace FileInspection
                         while ((inputLine = input.ReadLine()) != null)
                         {
                             inputLine = inputLine.Trim();
+                            if (inputLine.Length < 2)
+                                continue;
                             inputLine = inputLine.Substring(1, inputLine.Length - 2);
                             inputLine = inputLine.Replace("'", "`");
                             string[] fields = inputLine.Split(new string[] { delimiter + "," + delimiter }, StringSplitOptions.None);
